@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using IntelliSoftware.IntelliSMS.DotNetSDK.Messages.Send;
 
 using LW_Messenger.Properties;
 

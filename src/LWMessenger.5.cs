@@ -1,9 +1,6 @@
 using BRATEVEL.BTD.Common;
-using BRATEVEL.BTD.Comms;
 using BRATEVEL.BTD.Server;
-using BRATEVEL.NoNonsenseForms;
 
-using intelliSMS;
 using MimeKit;
 using System;
 using System.Collections.Generic;

@@ -3,15 +3,12 @@ using System.Diagnostics; // allows process run
 using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
-using LWScintilla;
 using BRATEVEL.BTD.Common;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Net.Mail;
 using Twilio;
-using static Program;
-using BRATEVEL.Serial_Server_Client.Common;
 using LW_Messenger.Properties;
 
 namespace LW_Messenger
@@ -417,7 +414,7 @@ namespace LW_Messenger
 			sQCmd.CommandText = "INSERT INTO [Header] ([FileMagic], [FileType], [FileVersion]) " +
 													"VALUES (" +
 													dBBratevelFileMagicNumber.ToString(CultureInfo.InvariantCulture) + ", " + 
-													((uint)ModuleDBFileType.Settings).ToString(CultureInfo.InvariantCulture) + ", " +
+													((uint)dBFileTypeEncrypted).ToString(CultureInfo.InvariantCulture) + ", " +
 													1.ToString(CultureInfo.InvariantCulture) + ");";
 			sQCmd.ExecuteNonQuery();
 		}
@@ -546,7 +543,7 @@ namespace LW_Messenger
 				return false;
 			}
 
-			if ( filetype != (uint)ModuleDBFileType.Settings )
+			if ( filetype != (uint)dBFileTypeEncrypted )
 			{
 				_swDebugLogFile.Write( "Settings Encrypted Database wrong file type during Read encrypted settings file" );
 				return false;

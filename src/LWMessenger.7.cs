@@ -1,8 +1,5 @@
 using BRATEVEL.BTD.Common;
-using BRATEVEL.CommonLanguageSettings;
-using BRATEVEL.LicencingLibrary;
 using BRATEVEL.XMLClientSettings;
-using IntelliSMSSDK;
 using System;
 using System.Data;
 using System.Data.SQLite;
@@ -224,13 +221,13 @@ namespace LW_Messenger
                 return false;
             }
 
-            if (FileType != (uint)DBFileType.LWMSettings)
+            if (FileType != (uint)dBFileTypePlainText)
             {
                 _swDebugLogFile.Write("Settings plain text database wrong file type" + DuringReadPlainTextMessage, (ushort)DbgLogFile.Categories.Errors);
                 return false;
             }
 
-            if (FileVersion != _DBCurrentVersion)
+            if (FileVersion != dBFileVersionPlainText)
             {
                 _swDebugLogFile.Write("Settings plain text database unsupported file version" + DuringReadPlainTextMessage, (ushort)DbgLogFile.Categories.Errors);
                 return false;

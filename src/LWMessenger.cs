@@ -3,7 +3,6 @@ using BRATEVEL.BTD.NetworkSettings;
 using BRATEVEL.BTD.Server;
 using BRATEVEL.Common;
 using BRATEVEL.XMLClientSettings;
-using IntelliSoftware.IntelliSMS.DotNetSDK;
 using MimeKit;
 using System;
 using System.Collections.Generic;
@@ -161,6 +160,8 @@ namespace LW_Messenger
 
         [System.Runtime.InteropServices.DllImport("USER32.DLL", EntryPoint = "SetWindowLong")]
         public static extern IntPtr SetWindowLong(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+        private const int GWL_EX_STYLE = -20;
+        private const int WS_EX_TOOLWINDOW = 0x80;
 
         #endregion DLL Functions
 

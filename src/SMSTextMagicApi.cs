@@ -133,7 +133,7 @@ namespace LW_Messenger
                 throw new ArgumentException("SMS Provider details have not been fully setup");
             }
 
-            User user;
+            TextmagicRest.Model.User user;
             try
             {
                 user = client.GetUser();

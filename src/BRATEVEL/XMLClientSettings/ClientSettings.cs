@@ -62,4 +62,23 @@ namespace BRATEVEL.XMLClientSettings
         public string UserName { get; set; }
         public string PasswordHash { get; set; }
     }
+
+    /// <summary>
+    /// Value type with public fields: LanguageName is passed by ref.
+    /// </summary>
+    public struct MiscSettings
+    {
+        public bool PopupOnFault;
+        public bool StopAllMessages;
+        public bool StopAllSMSMessages;
+        public bool StopAllEMailMessages;
+        public bool AutoStartProgram;
+        public bool AutoStartMinimised;
+        public string LanguageName;
+        public string MessageBTDLocation;
+        public string MessageExtraText;
+        public System.TimeSpan TimeControlFrom;
+        public System.TimeSpan TimeControlUntil;
+        public string SMSServiceProviderName;
+    }
 }
