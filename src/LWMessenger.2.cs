@@ -336,12 +336,12 @@ namespace LW_Messenger
 			{
 				return;
 			}
+			UsersListView.Items.RemoveAt(SelectedItemIndex);
 			if (!WriteUsersDetailsXML())
 			{
 				MessageBoxDBDeleteError();
 				return;
 			}
-			UsersListView.Items.RemoveAt(SelectedItemIndex);
 			UpdateUserControlsStatus();
 		}
 		void UpdateUserControlsStatus()
@@ -660,7 +660,7 @@ namespace LW_Messenger
 			}
 			// Auto-start is the per-user Windows Run entry named EnglishLWMessenger. It is only
 			// rewritten when it is missing or points to a different executable path.
-			StartUpKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+			StartUpKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 			StartUpKeyValue = StartUpKey.GetValue(EnglishLWMessenger);
 			if (miscSettings.AutoStartProgram)
 			{
@@ -688,7 +688,7 @@ namespace LW_Messenger
 			RegistryKey StartUpKey;
 			object StartUpKeyValue;
 
-			StartUpKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+			StartUpKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 			StartUpKeyValue = StartUpKey.GetValue(EnglishLWMessenger);
 			if (miscSettings.AutoStartProgram)
 			{

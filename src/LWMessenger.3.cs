@@ -778,6 +778,7 @@ namespace LW_Messenger
         private void AppNotifyIcon_MouseClick(object sender, MouseEventArgs e)
         {
             WindowState = FormWindowState.Normal;
+            LWMessenger_Resize(this, EventArgs.Empty); // Mono raises no Resize when the state is set in code
         }
 
         private void HideFromAltTab()

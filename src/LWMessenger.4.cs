@@ -73,6 +73,7 @@ namespace LW_Messenger
                     SetLanguageFromDBName();
                 }
                 LoadLanguageComboBox();
+                SetLanguageIndex(miscSettings.LanguageName);
                 MessageBox.Show("Done", "Creating Language Database");
             }
         }
@@ -569,6 +570,10 @@ namespace LW_Messenger
                 if (DBReadPlainText())
                 {
                     WriteSettingsXML();
+                }
+                else
+                {
+                    xMLMigrationFailed = true;
                 }
                 // Delete the old plain text settings database
                 try

@@ -144,7 +144,7 @@ namespace LW_Messenger
         bool LicenceActivated;
 
         private NetworkSettingsDialog networkSettingsDialog;
-        private readonly bool xMLMigrationFailed;
+        private bool xMLMigrationFailed;
 
         private bool _AlertActive;
         private bool _WarningActive;
@@ -573,7 +573,7 @@ namespace LW_Messenger
                 // automatically and set to start minimised.
                 if (miscSettings.AutoStartProgram && miscSettings.AutoStartMinimised)
                 {
-                    WindowState = FormWindowState.Minimized;
+                    BeginInvoke((Action)(() => WindowState = FormWindowState.Minimized)); // after the show: Mono hangs showing a minimised window
                 }
 
                 // The form is made visible and the status timer started only after setup has
@@ -610,6 +610,11 @@ namespace LW_Messenger
         /// </summary>
         private void LWMessenger_Shown(object sender, EventArgs e)
         {
+            // Mono raises Shown even when Load has closed (and so disposed) the form.
+            if (IsDisposed)
+            {
+                return;
+            }
             if (MainTabControl.TabPages[startupTabPage] != null)
             {
                 MainTabControl.SelectedTab = MainTabControl.TabPages[startupTabPage];

@@ -824,6 +824,7 @@ namespace LW_Messenger {
                         Activate();
                         BringToFront();
                     }
+                    LWMessenger_Resize(this, EventArgs.Empty); // Mono raises no Resize when the state is set in code
                 }
             }
         }

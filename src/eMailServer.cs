@@ -50,7 +50,7 @@ namespace LW_Messenger
         }
 
         /// <summary>
-        /// SetLanguageStrings overwrites FromMailboxName and SubjectText with translated defaults.
+        /// SetLanguageStrings fills in FromMailboxName and SubjectText with translated defaults.
         /// </summary>
         public EMailServer(LanguageStrings languageStrings, GenericLogFile SwDebugLogFile) : 
             this(languageStrings)
@@ -271,8 +271,7 @@ namespace LW_Messenger
 
         /// <summary>
         /// Empty strings and port 0 count as not set up. SubjectText is not required. Credentials
-        /// are required unless security is exactly "NONE", and that comparison is case-sensitive,
-        /// unlike the connect code.
+        /// are required unless security is "NONE", compared ignoring case like the connect code.
         /// </summary>
         public bool IsSetup()
         {
@@ -281,7 +280,7 @@ namespace LW_Messenger
             if (SMTPServerPortNumber == 0) return (false);
             if (SMTPConnectionSecurity == "") return (false);
             if (SMTPServerAddress == "") return (false);
-            if (SMTPConnectionSecurity != "NONE")
+            if (SMTPConnectionSecurity.ToUpper() != "NONE")
             {
                 if (SMTPServerUserName == "") return (false);
                 if (SMTPServerPassword == "") return (false);
@@ -501,12 +500,13 @@ namespace LW_Messenger
         }
 
         /// <summary>
-        /// Resets FromMailboxName and SubjectText to translated defaults. Calling this after
-        /// DBReadEncrypted would replace the stored values.
+        /// Sets FromMailboxName and SubjectText to translated defaults while the server has not
+        /// been set up (no From address), so stored values are kept.
         /// </summary>
         public void SetLanguageStrings(LanguageStrings languageStrings)
         {
             _languageStrings = languageStrings;
+            if (FromMailboxAddress != "") return;
             FromMailboxName = Translate("BTDLightningWorksMessenger");
             SubjectText = Translate("LightningDetectorMessage");
         }

@@ -4,7 +4,8 @@
 // ends TLS with a certificate per host from its own authority (made by stubs/sms-providers.sh) and answers the
 // providers' REST requests itself. It checks credentials against the accounts file, records every accepted
 // message in the outbox file (one JSON object a line), works each balance out as the starting credit less the
-// price of each recorded message, and answers a status fetch from the recorded message.
+// price of each recorded message, and answers a status fetch from the recorded message. It answers one request per
+// connection, so no client keeps a connection to it across a restart.
 // Usage: dotnet SmsProviders.dll <port, 0 for any free one> <certificate folder> <accounts file> <outbox file>
 using System.Globalization;
 using System.Net;
@@ -53,7 +54,7 @@ async Task Serve(TcpClient client)
         await net.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
         using var tls = new SslStream(net);
         await tls.AuthenticateAsServerAsync(cert);
-        while (await ReadLine(tls) is { Length: > 0 } line)
+        if (await ReadLine(tls) is { Length: > 0 } line)
         {
             var request = line.Split(' ');
             var headers = await ReadHeaders(tls);
@@ -76,9 +77,8 @@ async Task Serve(TcpClient client)
             };
             Console.WriteLine($"{host} {r.Method} {r.Path} -> {status}");
             var reply = Encoding.UTF8.GetBytes(text);
-            await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(HttpStatusCode)status}\r\nContent-Type: {contentType}; charset=utf-8\r\nContent-Length: {reply.Length}\r\n\r\n"));
+            await tls.WriteAsync(Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {(HttpStatusCode)status}\r\nContent-Type: {contentType}; charset=utf-8\r\nContent-Length: {reply.Length}\r\nConnection: close\r\n\r\n"));
             await tls.WriteAsync(reply);
-            if (headers.TryGetValue("connection", out var connection) && connection.Equals("close", StringComparison.OrdinalIgnoreCase)) break;
         }
     }
     catch (Exception ex)

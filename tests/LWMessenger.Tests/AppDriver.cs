@@ -45,10 +45,25 @@ namespace LW_Messenger.Tests
                 Directory.Delete(DataFolder, true);
             }
             Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\BRATEVEL", false);
-            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run").DeleteValue("Lightning Works Messenger", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", false);
             Directory.CreateDirectory(DataFolder);
             File.WriteAllText(IniPath, "[Debug]\nShowBratevelTabPage=true\nShowSoftwareDebugLogTabPage=true\n" +
                                        "[Server]\nDiscoveryAddress=127.0.0.1\n" + ini);
+        }
+
+        static System.Diagnostics.Process _windowManager;
+
+        /// <summary>Minimising is the window manager's work, which Xvfb lacks: openbox plays the desktop's, started once
+        /// in the test's display and ended with the test process.</summary>
+        public static void WindowManager()
+        {
+            if (_windowManager != null)
+            {
+                return;
+            }
+            _windowManager = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("openbox", "--sm-disable") { UseShellExecute = false });
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => _windowManager.Kill();
+            Thread.Sleep(1000);
         }
 
         public AppDriver()
@@ -71,9 +86,9 @@ namespace LW_Messenger.Tests
         }
 
         /// <summary>A new user's first start: the default login, then the new Admin with its own password.</summary>
-        public static AppDriver FirstRun()
+        public static AppDriver FirstRun(string ini = "")
         {
-            ResetData();
+            ResetData(ini);
             return new AppDriver()
                 .Answer(Login("Admin", "admin"))
                 .Answer(NewUser("Admin", FirstPassword))
@@ -184,6 +199,21 @@ namespace LW_Messenger.Tests
             };
         }
 
+        /// <summary>Picks the path in the next open or save file dialog (Mono's own dialog form).</summary>
+        public static Func<Form, bool> FileDialog(string path)
+        {
+            return f =>
+            {
+                if (f.GetType().Name != "DialogForm" || !(Get(f, "owner") is FileDialog dialog))
+                {
+                    return false;
+                }
+                ((ComboBox)Get(dialog, "fileNameComboBox")).Text = path;
+                ((Button)Get(dialog, "openSaveButton")).PerformClick();
+                return true;
+            };
+        }
+
         public static Func<Form, bool> Login(string user, string password)
         {
             return f =>
@@ -267,11 +297,19 @@ namespace LW_Messenger.Tests
             App.Invoke(code);
         }
 
-        /// <summary>Clicks one of the window's own buttons or check boxes by its field name.</summary>
+        /// <summary>Clicks one of the window's own buttons or check boxes by its field name, first showing the tab
+        /// pages that hold it as a user does (a button on a hidden tab page does not click).</summary>
         public void Click(string controlName)
         {
             Ui(() =>
             {
+                for (Control c = Get<object>(controlName) as Control; c != null; c = c.Parent)
+                {
+                    if (c is TabPage page)
+                    {
+                        ((TabControl)page.Parent).SelectedTab = page;
+                    }
+                }
                 switch (Get<object>(controlName))
                 {
                     case Button b: b.PerformClick(); break;

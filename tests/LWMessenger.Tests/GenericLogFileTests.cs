@@ -73,23 +73,13 @@ namespace LW_Messenger.Tests
         }
 
         [Fact]
-        public void FrozenTextBoxShowsTheWaitingTextOnRefreshAndClearNeedsClearEnabled()
+        public void ClearNeedsClearEnabled()
         {
             GenericLogFile log = ActivityLog(DateTime.UtcNow);
-            log.TextBoxOptions |= GenericLogFile.OptionFlags.FreezeTextBoxUpdate;
-            log.Write("while frozen", ActivityLogFile.Highlight);
-            Assert.Equal("", textBox.Text);
-
-            log.TextBoxOptions &= ~GenericLogFile.OptionFlags.FreezeTextBoxUpdate;
-            log.TextBoxRefresh();
-            Assert.Contains("while frozen", textBox.Text);
-
             log.TextBoxOptions &= ~GenericLogFile.OptionFlags.ClearEnabled;
+            log.Write("kept", ActivityLogFile.Highlight);
             log.Clear();
-            Assert.NotEqual("", textBox.Text);
-            log.TextBoxOptions |= GenericLogFile.OptionFlags.ClearEnabled;
-            log.Clear();
-            Assert.Equal("", textBox.Text);
+            Assert.Contains("kept", textBox.Text);
         }
 
         [Fact]

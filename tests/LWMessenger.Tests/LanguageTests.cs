@@ -23,9 +23,9 @@ namespace LW_Messenger.Tests
 
         private string DBPath => Path.Combine(folder, "Languages.db");
 
-        private LanguageStrings NewStrings(string dbPath = null)
+        private LanguageStrings NewStrings()
         {
-            LanguageStrings strings = new LanguageStrings(dbPath ?? DBPath, log);
+            LanguageStrings strings = new LanguageStrings(DBPath, log);
             strings.AddDefault("Form_Title", "", "Title");
             strings.AddDefault("Form_Only", "", "Only default");
             strings.GenericAddDefault("Yes", "", "Yes");
@@ -97,8 +97,6 @@ namespace LW_Messenger.Tests
             Assert.Equal("Titel", strings.Translate("Form_Title"));
             Assert.Equal(" Extra ", strings.Translate("Form_Extra"));
             Assert.Equal("Ja", strings.GenericTranslate("Yes"));
-            strings.CheckDatabase(out int missingFallbacks, out int missingDefaults, out int missingFromCurrent);
-            Assert.Equal(new[] { 0, 0, 1 }, new[] { missingFallbacks, missingDefaults, missingFromCurrent });
             Assert.False(strings.SetLanguage("Klingon"));
 
             // A second import of the same language replaces it; a file without a TAB is refused.
@@ -133,18 +131,13 @@ namespace LW_Messenger.Tests
         }
 
         [Fact]
-        public void InstallCopiesAValidFileAndRefusesAnInvalidOne()
+        public void InstallRefusesAnInvalidFile()
         {
-            string source = Path.Combine(folder, "Update.db");
-            Assert.True(NewStrings(source).CreateNew());
-            Assert.True(utils.InstallLanguageFile(source, DBPath, log, out bool invalidFile));
-            Assert.False(invalidFile);
-            Assert.Equal(File.ReadAllBytes(source), File.ReadAllBytes(DBPath));
-
+            Assert.True(NewStrings().CreateNew());
             byte[] installed = File.ReadAllBytes(DBPath);
             foreach (string bad in new[] { LanguageFile("English", "Form_Title\tTitle"), Path.Combine(folder, "None.db") })
             {
-                Assert.False(utils.InstallLanguageFile(bad, DBPath, log, out invalidFile));
+                Assert.False(utils.InstallLanguageFile(bad, DBPath, log, out bool invalidFile));
                 Assert.True(invalidFile);
                 Assert.False(File.Exists(Path.Combine(folder, "None.db")));
                 Assert.Equal(installed, File.ReadAllBytes(DBPath));

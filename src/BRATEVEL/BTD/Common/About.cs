@@ -82,7 +82,7 @@ namespace BRATEVEL.BTD.Common
         {
             // ActivationCode changes only on OK. Cancel or Escape leaves the value passed to the
             // constructor.
-            ActivationCode = ActivationCodeTextBox.Text;
+            ActivationCode = ActivationCodeTextBox.Text.Trim();
         }
 
         private void CheckCodeButton_Click(object sender, EventArgs e)
