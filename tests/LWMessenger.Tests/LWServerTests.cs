@@ -30,7 +30,7 @@ namespace LW_Messenger.Tests
         public LWServerTests()
         {
             listener.Start();
-            File.WriteAllText(iniPath, "[Server]\r\nReconnectIntervalms=200\r\nHeartbeatTimeoutms=1500\r\nDiscoveryAddress=127.0.0.1\r\n");
+            File.WriteAllText(iniPath, "[Server]\r\nReconnectIntervalms=200\r\nHeartbeatTimeoutms=3000\r\nDiscoveryAddress=127.0.0.1\r\n");
             GenericLogFile log = new GenericLogFile
             {
                 FileOptions = GenericLogFile.OptionFlags.None,
