@@ -31,9 +31,12 @@ namespace LW_Messenger.Tests
         public readonly List<string> Unanswered = new List<string>();
         public Exception Crash;
 
-        /// <summary>The program's data folder: Application.CompanyName and ProductName come from its own assembly.</summary>
+        /// <summary>
+        /// The program's data folder. The tests run in the test host's own application domain (test.runsettings), so
+        /// Application.CompanyName and ProductName are the test host's, for the program and the tests alike.
+        /// </summary>
         public static string DataFolder =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BRATEVEL", "Lightning Works Messenger");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.CompanyName, Application.ProductName);
 
         public static string IniPath => Path.Combine(DataFolder, Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini");
 

@@ -84,8 +84,18 @@ namespace LW_Messenger.Tests
         public void SecondStartHandsOverToTheFirstAndExits()
         {
             AppDriver.FirstRun().Dispose();
-            string logs = Path.Combine(AppDriver.DataFolder, "Activity Logs");
-            Directory.Delete(logs, true);
+            // The exe keeps its data under its own company and product names, and its ini under its own name.
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BRATEVEL", "Lightning Works Messenger");
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            Directory.CreateDirectory(folder);
+            foreach (string file in Directory.GetFiles(AppDriver.DataFolder))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetExtension(file) == ".ini" ? "LWMessenger.ini" : Path.GetFileName(file)));
+            }
+            string logs = Path.Combine(folder, "Activity Logs");
             Func<int> starts = () => Directory.Exists(logs)
                 ? Directory.GetFiles(logs).Sum(f => File.ReadAllLines(f).Count(l => l.EndsWith("Application Started"))) : 0;
             // The exe beside the tests (Location is xunit's shadow copy).
