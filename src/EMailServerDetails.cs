@@ -100,8 +100,7 @@ namespace LW_Messenger
             SMTPServerUserNameTextBox.Text = SMTPServerUserNameTextBox.Text.Trim();
             SMTPServerPasswordTextBox.Text = SMTPServerPasswordTextBox.Text.Trim();
             // If all seven boxes are blank (the security combo is not counted), the config is
-            // reset to a fresh EMailServer's defaults. DialogResult stays OK, so the dialog
-            // closes.
+            // reset to a fresh EMailServer's defaults, and the dialog closes with OK.
             if (FromMailboxNameTextBox.Text == "" &&
                     FromMailboxAddressTextBox.Text == "" &&
                     SubjectTextTextBox.Text == "" &&
@@ -114,14 +113,14 @@ namespace LW_Messenger
                 SMTPConnectionSecurityComboBox.Text = "SSL/TLS";
                 new EMailServer(_languageStrings).CopyTo(eMailServerConfig);
                 eMailServerConfig.SetLanguageStrings(_languageStrings);
+                DialogResult = DialogResult.OK;
                 return;
             }
             else if (FromMailboxNameTextBox.Text == "")
             {
                 MessageBox.Show(Translate("FromMailboxNameMustNotBeBlank"),
                     GenericTranslate("AcceptEditDetails"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                // OkButton has DialogResult OK, which would close the form after this handler;
-                // None keeps it open so the user can correct the field.
+                // None keeps the form open so the user can correct the field.
                 DialogResult = DialogResult.None;
                 return;
             }
@@ -182,6 +181,8 @@ namespace LW_Messenger
             eMailServerConfig.SMTPServerAddress = SMTPServerAddressTextBox.Text;
             eMailServerConfig.SMTPServerUserName = SMTPServerUserNameTextBox.Text;
             eMailServerConfig.SMTPServerPassword = SMTPServerPasswordTextBox.Text;
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            DialogResult = DialogResult.OK;
         }
 
         private void CancelButton_Click(object sender, EventArgs e)
@@ -392,7 +393,6 @@ namespace LW_Messenger
             // 
             // OkButton
             // 
-            this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.OkButton.Location = new System.Drawing.Point(12, 360);
             this.OkButton.Name = "OkButton";
             this.OkButton.Size = new System.Drawing.Size(120, 23);

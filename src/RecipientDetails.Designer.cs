@@ -88,7 +88,6 @@ namespace LW_Messenger
             // 
             // OkButton
             // 
-            this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.OkButton.Location = new System.Drawing.Point(12, 322);
             this.OkButton.Name = "OkButton";
             this.OkButton.Size = new System.Drawing.Size(120, 23);

@@ -65,7 +65,6 @@ namespace LW_Messenger
             if (RecipientNameTextBox.Text.Trim() == "")
             {
                 MessageBox.Show(Translate("NameMustNotBeBlank"), GenericTranslate("AcceptEditDetails"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                // OkButton's DialogResult is OK, so a click would close the form; resetting to
                 // None keeps the dialog open for correction. Each failed check below does the same
                 // and returns before anything is written to recipient.
                 DialogResult = DialogResult.None;
@@ -115,6 +114,8 @@ namespace LW_Messenger
             recipient.MobilePhoneNumber = MobilePhoneNumberTextBox.Text;
             recipient.EMailAddress = EMailAddressTextBox.Text;
             recipient.Notes = NotesTextBox.Text;
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>

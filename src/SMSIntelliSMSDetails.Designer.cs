@@ -75,7 +75,6 @@ namespace LW_Messenger
 			// 
 			// OkButton
 			// 
-			this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.OkButton.Location = new System.Drawing.Point(12, 160);
 			this.OkButton.Name = "OkButton";
 			this.OkButton.Size = new System.Drawing.Size(120, 23);

@@ -60,8 +60,7 @@ namespace LW_Messenger
 			if(AccessKeyTextBox.Text.Trim() == "")
 			{
 				MessageBox.Show(Translate("AccessKeyMustNotBeBlank"), GenericTranslate("AcceptEditDetails"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
-				// OkButton carries DialogResult.OK. Resetting it to None keeps the dialog open so
-				// the user can correct the field.
+				// None keeps the dialog open so the user can correct the field.
 				this.DialogResult = DialogResult.None;
 				return;
 			}
@@ -78,6 +77,8 @@ namespace LW_Messenger
 			sMSIntelliSMSConfig.AccessKey = AccessKeyTextBox.Text;
 			sMSIntelliSMSConfig.SecretKey = SecretKeyTextBox.Text;
 			sMSIntelliSMSConfig.SenderID  = SenderIDTextBox.Text;
+			// Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+			this.DialogResult = DialogResult.OK;
 		}
 
 

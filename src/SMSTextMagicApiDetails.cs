@@ -82,8 +82,7 @@ namespace LW_Messenger
                     MessageBox.Show(Translate("UserNameMustNotBeBlank"),
                         GenericTranslate("AcceptEditDetails"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
-                    // OkButton's DialogResult is OK. Resetting it to None cancels the close, so
-                    // the user can correct the field.
+                    // None keeps the dialog open, so the user can correct the field.
                     DialogResult = DialogResult.None;
                     return;
                 
@@ -104,6 +103,8 @@ namespace LW_Messenger
             sMSTextMagicApiConfig.ApiKey = ApiKeyTextBox.Text;
             sMSTextMagicApiConfig.SenderID = SenderIDTextBox.Text;
 
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            DialogResult = DialogResult.OK;
         }
 
         /// <summary>
@@ -309,7 +310,6 @@ namespace LW_Messenger
             // 
             // OkButton
             // 
-            this.OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.OkButton.Location = new System.Drawing.Point(12, 160);
             this.OkButton.Name = "OkButton";
             this.OkButton.Size = new System.Drawing.Size(120, 23);

@@ -50,8 +50,7 @@ namespace LW_Messenger
             {
                 MessageBox.Show(Translate("AllowedEMailAddressMustNotBeBlank"), GenericTranslate("AcceptEditDetails"),
                         MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                // OkButton's DialogResult would otherwise close the dialog. Setting None keeps it
-                // open for correction.
+                // None keeps the dialog open for correction.
                 this.DialogResult = DialogResult.None;
                 return;
             }
@@ -59,6 +58,8 @@ namespace LW_Messenger
             // Writes into the caller's config object, and only when OK passes validation. Cancel
             // leaves the config untouched.
             sMSTextMagicEMailConfig.AllowedEMailAddress = AllowedEMailAddressTextBox.Text;
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            this.DialogResult = DialogResult.OK;
         }
 
         /// <summary>

@@ -44,8 +44,8 @@ namespace LW_Messenger
         }
 
         /// <summary>
-        /// OkButton has DialogResult OK, so the form closes after this handler unless DialogResult
-        /// is set to None, as each failed check does.
+        /// Each failed check sets DialogResult to None, which keeps the form open; only a full pass
+        /// sets OK and closes it.
         /// </summary>
         private void OkButton_Click(object sender, EventArgs e)
         {
@@ -80,6 +80,8 @@ namespace LW_Messenger
             sMSTwilioConfig.AccountSID = AccountSIDTextBox.Text;
             sMSTwilioConfig.AuthToken = AuthTokenTextBox.Text;
             sMSTwilioConfig.SenderID = SenderIDTextBox.Text;
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            this.DialogResult = DialogResult.OK;
         }
 
         /// <summary>

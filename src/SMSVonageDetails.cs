@@ -59,7 +59,7 @@ namespace LW_Messenger
                     GenericTranslate("AcceptEditDetails"),
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Warning);
-                // Overrides the OK button's DialogResult so the dialog stays open for correction.
+                // None keeps the dialog open for correction.
                 DialogResult = DialogResult.None;
 
                 return;
@@ -91,6 +91,8 @@ namespace LW_Messenger
             sMSVonageConfig.ApiKey = ApiKeyTextBox.Text;
             sMSVonageConfig.ApiSecret = ApiSecretTextBox.Text;
             sMSVonageConfig.SenderID = SenderIDTextBox.Text;
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            DialogResult = DialogResult.OK;
         }
 
 

@@ -234,19 +234,42 @@ namespace LW_Messenger.Tests
 
         public static Func<Form, bool> NewUser(string user, string password)
         {
-            return f =>
+            return Ok<BRATEVEL.BTD.Common.UserDetails>(f =>
             {
-                if (f.GetType().Name != "UserDetails")
-                {
-                    return false;
-                }
                 List<TextBox> boxes = TextBoxes(f);
                 boxes[0].Text = user;
                 boxes[1].Text = password;
                 boxes[2].Text = password;
-                Click(f, "OK");
+            });
+        }
+
+        /// <summary>
+        /// Fills in the next dialog of type T (that <paramref name="takes"/> takes) and presses its own OK button. The press
+        /// comes from the dialog's message loop, as a user's does, so a message box that its checks show is answered in turn.
+        /// </summary>
+        public static Func<Form, bool> Ok<T>(Action<T> fill, Func<T, bool> takes = null) where T : Form
+        {
+            return f =>
+            {
+                if (!(f is T t) || (takes != null && !takes(t)))
+                {
+                    return false;
+                }
+                fill(t);
+                f.BeginInvoke((Action)(() => Click(f, "OK")));
                 return true;
             };
+        }
+
+        /// <summary>
+        /// Presses OK on the next dialog of type T first with a field left blank, answers the check's message, then
+        /// presses OK again once it is filled in: the dialog must have stayed open for the second press.
+        /// </summary>
+        public AppDriver OkAfterBlank<T>(Action<T> fill, Action<T> blank, Func<T, bool> takes = null) where T : Form
+        {
+            return Answer(Ok<T>(d => { fill(d); blank(d); }, takes))
+                  .Answer(Box("must not be blank", DialogResult.OK))
+                  .Answer(Ok(fill, takes));
         }
 
         /// <summary>The form's text boxes in tab order.</summary>

@@ -34,15 +34,11 @@ namespace LW_Messenger.Tests
             return AppDriver.FirstRun(ini).Answer(AppDriver.Box("Settings have not been saved", DialogResult.Yes));
         }
 
-        /// <summary>Edit Email Server Details, filled in and confirmed as a user does.</summary>
+        /// <summary>Edit Email Server Details, filled in and confirmed as a user does, after its first check.</summary>
         internal static void UseSmtp(AppDriver app, int port, string security = "None", string user = "", string password = "")
         {
-            app.Answer(f =>
+            app.OkAfterBlank<EMailServerDetails>(d =>
             {
-                if (!(f is EMailServerDetails d))
-                {
-                    return false;
-                }
                 d.FromMailboxNameTextBox.Text = "Site Alarm";
                 d.FromMailboxAddressTextBox.Text = "alarm@example.com";
                 d.SubjectTextTextBox.Text = "Lightning at the site";
@@ -51,29 +47,21 @@ namespace LW_Messenger.Tests
                 ((ComboBox)AppDriver.Get(d, "SMTPConnectionSecurityComboBox")).SelectedItem = security;
                 d.SMTPServerUserNameTextBox.Text = user;
                 d.SMTPServerPasswordTextBox.Text = password;
-                AppDriver.Click(d, "OK");
-                return true;
-            });
+            }, d => d.FromMailboxNameTextBox.Text = "");
             app.Click("EditEmailServerDetailsButton");
         }
 
         internal static void AddRecipient(AppDriver app, string name, string mobile, string eMail, bool enabled = true)
         {
-            app.Answer(f =>
+            app.OkAfterBlank<RecipientDetails>(d =>
             {
-                if (!(f is RecipientDetails d))
-                {
-                    return false;
-                }
                 d.RecipientNameTextBox.Text = name;
                 d.RecipientEnabledCheckBox.Checked = enabled;
                 d.SendSMSCheckBox.Checked = mobile != null;
                 d.MobilePhoneNumberTextBox.Text = mobile ?? "";
                 d.SendEMailCheckBox.Checked = eMail != null;
                 d.EMailAddressTextBox.Text = eMail ?? "";
-                AppDriver.Click(d, "OK");
-                return true;
-            });
+            }, d => d.RecipientNameTextBox.Text = "");
             app.Click("AddRecipientButton");
         }
 

@@ -41,7 +41,7 @@ namespace LW_Messenger.Tests
             return new[] { account[1], account[2] + wrongSecret, route == "Twilio" ? "+15005550006" : "LWM" };
         }
 
-        /// <summary>Chooses the provider in Settings and saves, then fills in its details as a user does.</summary>
+        /// <summary>Chooses the provider in Settings and saves, then fills in its details as a user does, after its first check.</summary>
         internal static void UseProvider(AppDriver app, string route, params string[] values)
         {
             app.Ui(() =>
@@ -50,20 +50,14 @@ namespace LW_Messenger.Tests
                 providers.SelectedItem = providers.Items.Cast<SMSBase>().First(p => p.ProviderName == route);
             });
             app.Click("SaveSettingsButton");
-            app.Answer(f =>
+            app.OkAfterBlank<Form>(f =>
             {
-                if (!f.GetType().Name.StartsWith("SMS") || !f.GetType().Name.EndsWith("Details"))
-                {
-                    return false;
-                }
                 List<TextBox> boxes = AppDriver.TextBoxes(f);
                 for (int i = 0; i < values.Length; i++)
                 {
                     boxes[i].Text = values[i];
                 }
-                AppDriver.Click(f, "OK");
-                return true;
-            });
+            }, f => AppDriver.TextBoxes(f)[0].Text = "", f => f.GetType().Name.StartsWith("SMS") && f.GetType().Name.EndsWith("Details"));
             app.Click("EditSMSServiceProviderButton");
         }
 

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using BRATEVEL.BTD.Common;
 using Microsoft.Win32;
 using Xunit;
@@ -14,14 +15,24 @@ namespace LW_Messenger.Tests
     {
         const string GuidKey = @"SOFTWARE\BRATEVEL\Lightning Works Messenger";
 
+        /// <summary>The new Admin's password is first too short: after the message the dialog is still open for a good one.</summary>
         [Fact]
         public void FirstRunCreatesSettingsAndOpensInAdminMode()
         {
-            using (AppDriver app = AppDriver.FirstRun())
+            AppDriver.ResetData();
+            var seen = new List<string>();
+            using (AppDriver app = new AppDriver()
+                .Answer(AppDriver.Login("Admin", "admin"))
+                .Answer(AppDriver.NewUser("Admin", "abc"))
+                .Answer(AppDriver.Box("Minimum password length is 6", DialogResult.OK, seen))
+                .Answer(AppDriver.NewUser("Admin", AppDriver.FirstPassword))
+                .Start())
             {
                 Assert.Empty(app.Unanswered);
+                Assert.Single(seen);
                 Assert.True(app.Get<bool>("adminMode"));
-                Assert.True(File.Exists(Path.Combine(AppDriver.DataFolder, "SettingsPlainText.xml")));
+                XElement settings = XElement.Load(Path.Combine(AppDriver.DataFolder, "SettingsPlainText.xml"));
+                Assert.Equal(new[] { "System", "Admin" }, settings.Descendants(settings.Name.Namespace + "User").Select(u => (string)u.Element(settings.Name.Namespace + "UserName")));
                 Assert.True(File.Exists(Path.Combine(AppDriver.DataFolder, "SettingsEncrypted.db")));
             }
         }

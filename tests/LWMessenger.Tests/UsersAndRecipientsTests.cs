@@ -67,29 +67,16 @@ namespace LW_Messenger.Tests
             Assert.False(LogsIn("Bob", "bobpass1"));
         }
 
-        static Func<Form, bool> Recipient(Action<RecipientDetails> fill)
-        {
-            return f =>
-            {
-                if (!(f is RecipientDetails d))
-                {
-                    return false;
-                }
-                fill(d);
-                AppDriver.Click(d, "OK");
-                return true;
-            };
-        }
-
+        /// <summary>Ann is added after the name check has kept the dialog open.</summary>
         static void AddAnn(AppDriver app)
         {
-            app.Answer(Recipient(d =>
+            app.OkAfterBlank<RecipientDetails>(d =>
             {
                 d.RecipientNameTextBox.Text = "Ann";
                 d.SendSMSCheckBox.Checked = true;
                 d.MobilePhoneNumberTextBox.Text = "+44 7700 900123";
                 d.EMailAddressTextBox.Text = "ann@example.com";
-            }));
+            }, d => d.RecipientNameTextBox.Text = "");
             app.Click("AddRecipientButton");
         }
 
@@ -99,10 +86,10 @@ namespace LW_Messenger.Tests
             using (AppDriver app = AppDriver.FirstRun())
             {
                 AddAnn(app);
-                app.Answer(Recipient(d => d.RecipientNameTextBox.Text = "Bill"));
+                app.Answer(AppDriver.Ok<RecipientDetails>(d => d.RecipientNameTextBox.Text = "Bill"));
                 app.Click("AddRecipientButton");
                 Select(app, "RecipientsListView", "Ann");
-                app.Answer(Recipient(d => d.JobDescriptionTextBox.Text = "Site manager"));
+                app.Answer(AppDriver.Ok<RecipientDetails>(d => d.JobDescriptionTextBox.Text = "Site manager"));
                 app.Click("EditRecipientButton");
                 Select(app, "RecipientsListView", "Bill");
                 app.Answer(AppDriver.Box("Are you sure?", DialogResult.Yes));

@@ -97,6 +97,11 @@ namespace BRATEVEL.BTD.Common
                 // Keeps the dialog open for correction.
                 DialogResult = DialogResult.None;
             }
+            else
+            {
+                // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+                DialogResult = DialogResult.OK;
+            }
         }
 
         #region Language Translation Functions
@@ -149,7 +154,7 @@ namespace BRATEVEL.BTD.Common
             ConfirmPasswordLabel = new Label { Name = "ConfirmPasswordLabel", Text = "Confirm Password", AutoSize = true, Location = new Point(12, 104) };
             ConfirmPasswordTextBox = new TextBox { Name = "ConfirmPasswordTextBox", Location = new Point(12, 122), Size = new Size(260, 20), PasswordChar = '*', TabIndex = 2 };
             KeepPasswordLabel = new Label { Name = "KeepPasswordLabel", Text = "Leave the password blank to keep it", AutoSize = true, Location = new Point(12, 150) };
-            OkButton = new Button { Name = "OkButton", Text = "OK", Location = new Point(116, 176), Size = new Size(75, 23), DialogResult = DialogResult.OK, TabIndex = 3 };
+            OkButton = new Button { Name = "OkButton", Text = "OK", Location = new Point(116, 176), Size = new Size(75, 23), TabIndex = 3 };
             EscCancelButton = new Button { Name = "EscCancelButton", Text = "Cancel", Location = new Point(197, 176), Size = new Size(75, 23), DialogResult = DialogResult.Cancel, TabIndex = 4 };
             SuspendLayout();
             Controls.AddRange(new Control[] { UserNameLabel, UserNameTextBox, PasswordLabel, PasswordTextBox, ConfirmPasswordLabel, ConfirmPasswordTextBox, KeepPasswordLabel, OkButton, EscCancelButton });

@@ -118,6 +118,8 @@ namespace BRATEVEL.BTD.NetworkSettings
             }
             _server.ChangeNetworkSettings(new ClientNetworkSettings((int)BroadcastPortNumericUpDown.Value, (int)ConnectionPortNumericUpDown.Value,
                 SpecifyServerAddressCheckBox.Checked, ServerAddressTextBox.Text, NetworkUserNameTextBox.Text.Trim(), _passwordHash));
+            // Set here, not on OkButton: under Mono a button's DialogResult closes the form before this handler runs.
+            DialogResult = DialogResult.OK;
         }
 
         #region Language Translation Functions
@@ -231,7 +233,7 @@ namespace BRATEVEL.BTD.NetworkSettings
             DisconnectReasonValueLabel = NewLabel("DisconnectReasonValueLabel", "", 200);
             StatusValueLabel.Left = DisconnectReasonValueLabel.Left = 160;
             StatusValueLabel.Width = DisconnectReasonValueLabel.Width = 200;
-            OkButton = new Button { Name = "OkButton", Text = "OK", DialogResult = DialogResult.OK, Location = new Point(204, 230), Size = new Size(75, 23), TabIndex = 7 };
+            OkButton = new Button { Name = "OkButton", Text = "OK", Location = new Point(204, 230), Size = new Size(75, 23), TabIndex = 7 };
             OkButton.Click += OkButton_Click;
             EscCancelButton = new Button { Name = "EscCancelButton", Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(285, 230), Size = new Size(75, 23), TabIndex = 8 };
             SuspendLayout();
