@@ -150,6 +150,8 @@ namespace LW_Messenger
 			if (adminMode)
 			{
 				Height = lastFormHeight;
+				// For Mono, which lays out the tab control hidden at the first show against the collapsed window.
+				MainTabControl.Height = ClientSize.Height - MainTabControl.Top - MainTabControl.Left;
 			}
 			else
 			{

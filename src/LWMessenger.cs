@@ -384,6 +384,11 @@ namespace LW_Messenger
 
         private void LWMessenger_Load(object sender, System.EventArgs e)
         {
+            // Mono raises Load again when setting ShowInTaskbar re-creates the shown window.
+            if (StartupComplete)
+            {
+                return;
+            }
 
             bool LanguageFault = false;
             bool LanguageMissing = false;

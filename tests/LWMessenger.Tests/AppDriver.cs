@@ -323,9 +323,8 @@ namespace LW_Messenger.Tests
             App.Invoke(code);
         }
 
-        /// <summary>Clicks one of the window's own buttons or check boxes by its field name, first showing the tab
-        /// pages that hold it as a user does (a button on a hidden tab page does not click).</summary>
-        public void Click(string controlName)
+        /// <summary>Shows the tab pages that hold one of the window's own controls, as a user does to reach it.</summary>
+        public void Show(string controlName)
         {
             Ui(() =>
             {
@@ -336,6 +335,16 @@ namespace LW_Messenger.Tests
                         ((TabControl)page.Parent).SelectedTab = page;
                     }
                 }
+            });
+        }
+
+        /// <summary>Clicks one of the window's own buttons or check boxes by its field name, first showing the tab
+        /// pages that hold it as a user does (a button on a hidden tab page does not click).</summary>
+        public void Click(string controlName)
+        {
+            Show(controlName);
+            Ui(() =>
+            {
                 switch (Get<object>(controlName))
                 {
                     case Button b: b.PerformClick(); break;

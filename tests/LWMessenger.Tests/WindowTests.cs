@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BRATEVEL.BTD.Common;
 using BRATEVEL.BTD.Server;
 using BRATEVEL.XMLClientSettings;
 using Xunit;
@@ -15,24 +18,78 @@ namespace LW_Messenger.Tests
     {
         const int GWL_EX_STYLE = -20, WS_EX_TOOLWINDOW = 0x80;
 
+        /// <summary>
+        /// Minimised, the window lives in the tray; a click on the icon, or a fault with Popup Message on Fault ticked,
+        /// brings it back. The start-up ran once all the while: one "Application Started", one login at the server.
+        /// </summary>
         [Fact]
-        public void MinimisingHidesInTheTrayAndAClickOnTheIconRestores()
+        public void MinimisingHidesInTheTrayAndTheIconOrAFaultRestoresWithoutStartingAgain()
         {
             AppDriver.WindowManager();
-            using (AppDriver app = AppDriver.FirstRun())
+            using (BtdStandIn server = new BtdStandIn())
+            using (AppDriver app = Detector.Start())
             {
+                Detector.Connect(app, server);
+                app.Until(() => Detector.Connected(app));
                 NotifyIcon icon = app.Get<NotifyIcon>("AppNotifyIcon");
                 Func<int> exStyle = () => app.Ui(() => (int)LWMessenger.GetWindowLong(app.App.Handle, GWL_EX_STYLE));
-                app.Ui(() => app.App.WindowState = FormWindowState.Minimized);
-                app.Until(() => icon.Visible);
-                Assert.False(app.Ui(() => app.App.ShowInTaskbar));
-                Assert.Equal(WS_EX_TOOLWINDOW, exStyle() & WS_EX_TOOLWINDOW);
+                Action minimise = () =>
+                {
+                    app.Ui(() => app.App.WindowState = FormWindowState.Minimized);
+                    app.Until(() => icon.Visible);
+                    Assert.False(app.Ui(() => app.App.ShowInTaskbar));
+                    Assert.Equal(WS_EX_TOOLWINDOW, exStyle() & WS_EX_TOOLWINDOW);
+                };
+                Action restored = () =>
+                {
+                    app.Until(() => !icon.Visible);
+                    Assert.Equal(FormWindowState.Normal, app.Ui(() => app.App.WindowState));
+                    Assert.True(app.Ui(() => app.App.ShowInTaskbar && app.App.Visible));
+                    Assert.Equal(0, exStyle() & WS_EX_TOOLWINDOW);
+                };
 
+                minimise();
                 app.Ui(() => AppDriver.Call(icon, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
-                app.Until(() => !icon.Visible);
-                Assert.Equal(FormWindowState.Normal, app.Ui(() => app.App.WindowState));
-                Assert.True(app.Ui(() => app.App.ShowInTaskbar && app.App.Visible));
-                Assert.Equal(0, exStyle() & WS_EX_TOOLWINDOW);
+                restored();
+
+                app.Click("PopupMessageOnFaultCheckBox");
+                minimise();
+                server.Send("btd off");
+                restored();
+
+                System.Threading.Thread.Sleep(1500);
+                Assert.Equal(1, server.Count("logged in"));
+                Assert.Equal(0, server.Count("refused"));
+                Assert.Equal(1, Directory.GetFiles(Path.Combine(AppDriver.DataFolder, "Activity Logs"))
+                    .Sum(f => File.ReadAllLines(f).Count(l => l.EndsWith("Application Started"))));
+                Assert.Empty(app.Unanswered);
+            }
+        }
+
+        /// <summary>A later start opens collapsed; admin mode brings every log tab's bottom row back inside the window.</summary>
+        [Fact]
+        public void AdminModeAfterALaterStartShowsTheLogButtonsInsideTheWindow()
+        {
+            AppDriver.FirstRun().Dispose();
+            using (AppDriver app = new AppDriver().Start())
+            {
+                app.Answer(AppDriver.Login("Admin", AppDriver.FirstPassword));
+                app.Click("AdminModeButton");
+                Assert.True(app.Get<bool>("adminMode"));
+                foreach (string control in new[] { "ClearActivityLogButton", "ExportActivityLogToFileButton", "FloatingActivityLogToFrontButton",
+                                                   "CloseFloatingActivityLogButton", "ClearSwDebugLogButton", "ExportSwDebugLogToFileButton",
+                                                   "FloatingSwDebugToFrontButton", "CloseFloatingSwDebugLogButton", "FreezeTextBoxUpdateSwDebugLogCheckBox" })
+                {
+                    app.Show(control);
+                    Rectangle window = app.Ui(() => app.App.RectangleToScreen(app.App.ClientRectangle));
+                    Rectangle shown = app.Ui(() => app.Get<Control>(control).Parent.RectangleToScreen(app.Get<Control>(control).Bounds));
+                    Assert.True(window.Contains(shown), control + " at " + shown + " outside the window's " + window);
+                }
+
+                string export = Path.Combine(AppDriver.DataFolder, "export.log");
+                app.Answer(AppDriver.FileDialog(export)).Answer(AppDriver.Ok<SelectDateRange>(d => { }));
+                app.Click("ExportActivityLogToFileButton");
+                Assert.Contains("Application Started", File.ReadAllText(export));
                 Assert.Empty(app.Unanswered);
             }
         }
