@@ -38,6 +38,13 @@ namespace LW_Messenger.Tests
         public static string DataFolder =>
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.CompanyName, Application.ProductName);
 
+        /// <summary>How many start-ups the activity logs in a data folder record.</summary>
+        public static int StartsLogged(string dataFolder)
+        {
+            string logs = Path.Combine(dataFolder, "Activity Logs");
+            return Directory.Exists(logs) ? Directory.GetFiles(logs).Sum(f => File.ReadAllLines(f).Count(l => l.EndsWith("Application Started"))) : 0;
+        }
+
         public static string IniPath => Path.Combine(DataFolder, Path.GetFileNameWithoutExtension(Application.ExecutablePath) + ".ini");
 
         /// <summary>No settings, no registry GUID, no auto start: the program meets a new user.</summary>
@@ -219,17 +226,11 @@ namespace LW_Messenger.Tests
 
         public static Func<Form, bool> Login(string user, string password)
         {
-            return f =>
+            return Ok<BRATEVEL.BTD.Common.UserLogin>(f =>
             {
-                if (f.GetType().Name != "UserLogin")
-                {
-                    return false;
-                }
                 TextBoxes(f)[0].Text = user;
                 TextBoxes(f)[1].Text = password;
-                Click(f, "OK");
-                return true;
-            };
+            });
         }
 
         public static Func<Form, bool> NewUser(string user, string password)

@@ -99,20 +99,14 @@ namespace LW_Messenger.Tests
         /// <summary>File → Network as a user fills it in: the server's address and port, the network user and password.</summary>
         public static void Connect(AppDriver app, BtdStandIn server, string user = BtdStandIn.User, string password = BtdStandIn.Password)
         {
-            app.Answer(f =>
+            app.Answer(AppDriver.Ok<NetworkSettingsDialog>(f =>
             {
-                if (!(f is NetworkSettingsDialog))
-                {
-                    return false;
-                }
                 ((NumericUpDown)AppDriver.Get(f, "ConnectionPortNumericUpDown")).Value = server.Port;
                 ((CheckBox)AppDriver.Get(f, "SpecifyServerAddressCheckBox")).Checked = true;
                 ((TextBox)AppDriver.Get(f, "ServerAddressTextBox")).Text = "127.0.0.1";
                 ((TextBox)AppDriver.Get(f, "NetworkUserNameTextBox")).Text = user;
                 ((TextBox)AppDriver.Get(f, "NetworkPasswordTextBox")).Text = password;
-                ((Button)AppDriver.Get(f, "OkButton")).PerformClick();
-                return true;
-            });
+            }));
             app.Click("FileNetworkToolStripMenuItem");
         }
 

@@ -106,9 +106,7 @@ namespace LW_Messenger.Tests
             {
                 File.Copy(file, Path.Combine(folder, Path.GetExtension(file) == ".ini" ? "LWMessenger.ini" : Path.GetFileName(file)));
             }
-            string logs = Path.Combine(folder, "Activity Logs");
-            Func<int> starts = () => Directory.Exists(logs)
-                ? Directory.GetFiles(logs).Sum(f => File.ReadAllLines(f).Count(l => l.EndsWith("Application Started"))) : 0;
+            Func<int> starts = () => AppDriver.StartsLogged(folder);
             // The exe beside the tests (Location is xunit's shadow copy).
             string exe = new Uri(typeof(LWMessenger).Assembly.CodeBase).LocalPath;
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(exe), "libUSER32.DLL.so")));

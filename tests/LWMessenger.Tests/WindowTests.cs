@@ -60,8 +60,7 @@ namespace LW_Messenger.Tests
                 System.Threading.Thread.Sleep(1500);
                 Assert.Equal(1, server.Count("logged in"));
                 Assert.Equal(0, server.Count("refused"));
-                Assert.Equal(1, Directory.GetFiles(Path.Combine(AppDriver.DataFolder, "Activity Logs"))
-                    .Sum(f => File.ReadAllLines(f).Count(l => l.EndsWith("Application Started"))));
+                Assert.Equal(1, AppDriver.StartsLogged(AppDriver.DataFolder));
                 Assert.Empty(app.Unanswered);
             }
         }
