@@ -114,8 +114,9 @@ namespace LW_Messenger
                     while (serverConnectionState != EMailSenderState.Exiting)
                     {
                         // While sends are stopped, any earlier network error is forgotten, so no
-                        // network-error retry is started from the idle state.
-                        if (mainForm.StopAllMessages || mainForm.StopAllEMailMessages)
+                        // network-error retry is started from the idle state. A message in hand
+                        // keeps its status until AttemptSend drops it.
+                        if ((mainForm.StopAllMessages || mainForm.StopAllEMailMessages) && serverConnectionState != EMailSenderState.SendingEMail)
                         {
                             LastSendStatus = SendStatus.Unknown;
                         }
@@ -255,8 +256,9 @@ namespace LW_Messenger
         private void AttemptSend()
         {
             // The queue this recipient came from was cleared after the take, for example when the
-            // state changed, so the pending send and its retries are dropped.
-            if (lastSourceDest.QueueClearedSinceTake)
+            // state changed, or sending is stopped, which clears the queues too, so the pending
+            // send and its retries are dropped.
+            if (lastSourceDest.QueueClearedSinceTake || mainForm.StopAllMessages || mainForm.StopAllEMailMessages)
             {
                 activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + Translate("EMailQueueWasClearedStoppingRetries") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Highlight);
                 activityLogFile.Write(lastOnOffViaText, ActivityLogFile.Highlight);

@@ -27,7 +27,7 @@ namespace LW_Messenger
 
         public void GenerateIV()
         {
-            RNGCryptoServiceProvider randomGenerator = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider randomGenerator = new RNGCryptoServiceProvider();
             randomGenerator.GetBytes(IV);
         }
 
@@ -38,7 +38,7 @@ namespace LW_Messenger
             // output twice. This call also overwrites the IV field shared by the instance.
             GenerateIV();
 
-            Aes aes = Aes.Create();
+            using Aes aes = Aes.Create();
             aes.Padding = PaddingMode.PKCS7;
             aes.KeySize = 128;
             aes.BlockSize = 128;
@@ -87,21 +87,26 @@ namespace LW_Messenger
             Array.Copy(encryptedBytesAndIV, 0, decryptIV, 0, EncryptionIVLen);
             Array.Copy(encryptedBytesAndIV, EncryptionIVLen, justEncryptedBytes, 0, justEncryptedBytes.Length);
 
-            Aes aes = Aes.Create();
+            using Aes aes = Aes.Create();
             aes.Padding = PaddingMode.PKCS7;
             aes.KeySize = 128;
             aes.BlockSize = 128;
 
             MemoryStream csDecryptBytes = new MemoryStream(justEncryptedBytes);
-            CryptoStream cs = new CryptoStream(csDecryptBytes, aes.CreateDecryptor(encryptionKey, decryptIV), CryptoStreamMode.Read);
+            using CryptoStream cs = new CryptoStream(csDecryptBytes, aes.CreateDecryptor(encryptionKey, decryptIV), CryptoStreamMode.Read);
 
             // The decrypted data is never longer than the cipher text, so this buffer is large
             // enough.
             byte[] buffer = new byte[justEncryptedBytes.Length];
             // With PKCS7 set, the CryptoStream strips the padding itself, and byteCount is the
-            // length of the plain text. A wrong key or corrupted data normally throws a
+            // length of the plain text. A read may return less than is left, so it is repeated
+            // until the stream ends. A wrong key or corrupted data normally throws a
             // CryptographicException from the read or the close.
-            int byteCount = cs.Read(buffer, 0, buffer.Length);
+            int byteCount = 0, read;
+            while ((read = cs.Read(buffer, byteCount, buffer.Length - byteCount)) > 0)
+            {
+                byteCount += read;
+            }
 
             cs.Close();
             csDecryptBytes.Close();
@@ -190,7 +195,7 @@ namespace LW_Messenger
         {
             // 16 random bytes, the AES-128 key length expected by the constructor.
             byte[] encryptionKey = new byte[EncryptionKeyLen];
-            RNGCryptoServiceProvider randomGenerator = new RNGCryptoServiceProvider();
+            using RNGCryptoServiceProvider randomGenerator = new RNGCryptoServiceProvider();
             randomGenerator.GetBytes(encryptionKey);
             return encryptionKey;
         }

@@ -390,7 +390,7 @@ namespace LW_Messenger
 		public override void
 		EditDetails(BRATEVEL.BTD.Common.LanguageStrings languageStrings, LWMessenger mainForm)
 		{
-			SMSIntelliSMSDetails SMSIntelliSMSDetailsForm = new SMSIntelliSMSDetails(languageStrings, this, mainForm);
+			using SMSIntelliSMSDetails SMSIntelliSMSDetailsForm = new SMSIntelliSMSDetails(languageStrings, this, mainForm);
 
 			if(SMSIntelliSMSDetailsForm.ShowDialog(mainForm) == System.Windows.Forms.DialogResult.Cancel)
 				return;

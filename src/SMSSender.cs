@@ -82,7 +82,9 @@ namespace LW_Messenger
 
                     while (providerConnectionState != SMSSenderState.Exiting)
                     {
-                        if (mainForm.StopAllMessages || mainForm.StopAllSMSMessages)
+                        // While sending is stopped, an earlier network error is forgotten. A message
+                        // in hand keeps its status until AttemptSend drops it.
+                        if ((mainForm.StopAllMessages || mainForm.StopAllSMSMessages) && providerConnectionState != SMSSenderState.SendingSMS)
                         {
                             LastSendStatus = SendStatus.Unknown;
                         }
@@ -199,8 +201,8 @@ namespace LW_Messenger
 
         private void AttemptSend()
         {
-            // stop retrying if the queue was cleared since the message was taken
-            if (lastSourceDest.QueueClearedSinceTake)
+            // stop retrying if the queue was cleared since the message was taken, or sending is stopped
+            if (lastSourceDest.QueueClearedSinceTake || mainForm.StopAllMessages || mainForm.StopAllSMSMessages)
             {
                 activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + Translate("SMSQueueWasClearedStoppingRetries") + GenericTranslate("ActivityLineContinuation"), (ushort)128);
                 activityLogFile.Write(lastOnOffViaText, (ushort)128);

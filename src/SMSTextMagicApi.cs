@@ -359,7 +359,7 @@ namespace LW_Messenger
         /// </summary>
         public override void EditDetails(LanguageStrings languageStrings, LWMessenger mainForm)
         {
-            SMSTextMagicApiDetails TextMagicApiEditForm = new SMSTextMagicApiDetails(languageStrings, this, mainForm);
+            using SMSTextMagicApiDetails TextMagicApiEditForm = new SMSTextMagicApiDetails(languageStrings, this, mainForm);
 
             if (TextMagicApiEditForm.ShowDialog(mainForm) == DialogResult.Cancel)
             {

@@ -231,7 +231,7 @@ namespace LW_Messenger
         /// </summary>
         public override void EditDetails(LanguageStrings languageStrings, LWMessenger mainForm)
         {
-            SMSTextMagicEMailDetails TextMagicEMailConfig = new SMSTextMagicEMailDetails(languageStrings, this, mainForm);
+            using SMSTextMagicEMailDetails TextMagicEMailConfig = new SMSTextMagicEMailDetails(languageStrings, this, mainForm);
 
             if (TextMagicEMailConfig.ShowDialog(mainForm) == System.Windows.Forms.DialogResult.Cancel)
             {

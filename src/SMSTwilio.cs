@@ -426,7 +426,7 @@ namespace LW_Messenger
         /// </summary>
         public override void EditDetails(LanguageStrings languageStrings, LWMessenger mainForm)
         {
-            SMSTwilioDetails TwilioDetails = new SMSTwilioDetails(languageStrings, this, mainForm);
+            using SMSTwilioDetails TwilioDetails = new SMSTwilioDetails(languageStrings, this, mainForm);
             if (TwilioDetails.ShowDialog(mainForm) == System.Windows.Forms.DialogResult.Cancel)
             {
                 return;

@@ -420,7 +420,7 @@ namespace LW_Messenger
         /// </summary>
         public override void EditDetails(LanguageStrings languageStrings, LWMessenger mainForm)
         {
-            SMSVonageDetails SMSVonageSetupForm = new SMSVonageDetails(languageStrings, this, mainForm);
+            using SMSVonageDetails SMSVonageSetupForm = new SMSVonageDetails(languageStrings, this, mainForm);
 
             if (SMSVonageSetupForm.ShowDialog(mainForm) == DialogResult.Cancel)
             {

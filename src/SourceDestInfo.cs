@@ -210,21 +210,23 @@ namespace LW_Messenger
         }
 
         /// <summary>
-        /// The take records which queue it used and resets the cleared flag, so only a clear after
-        /// this take marks the taken message as stale.
+        /// Once the take completes, it records which queue it used and resets the cleared flag, so
+        /// only a clear after this take marks the taken message as stale.
         /// </summary>
         public bool OnTryTake(out Recipient recipient, int millisecondsTimeout)
         {
+            bool taken = OnQueue.TryTake(out recipient!, millisecondsTimeout);
             LastQueueTakenOn = true;
             QueueClearedSinceTake = false;
-            return OnQueue.TryTake(out recipient!, millisecondsTimeout);
+            return taken;
         }
 
         public bool OffTryTake(out Recipient recipient, int millisecondsTimeout)
         {
+            bool taken = OffQueue.TryTake(out recipient!, millisecondsTimeout);
             LastQueueTakenOn = false;
             QueueClearedSinceTake = false;
-            return OffQueue.TryTake(out recipient!, millisecondsTimeout);
+            return taken;
         }
 
         public int ClearOnQueue()

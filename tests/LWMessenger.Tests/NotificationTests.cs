@@ -301,6 +301,30 @@ namespace LW_Messenger.Tests
                 EMailTests.UseSmtp(app, smtp.Port);
                 System.Threading.Thread.Sleep(1500);
                 Assert.Equal(3, smtp.Received.Count);
+
+                // Messages still being retried when all sending is stopped and started again between two status ticks
+                // (the window's thread is held for them) are dropped, and both senders go on with the next ones.
+                app.Click("StopAllSMSMessagesCheckBox");
+                NotificationTests.TimeControlWindow(app, false);
+                EMailTests.UseSmtp(app, smtp.Port, "SSL/TLS", "alarm", "pass123");
+                sms.Stop();
+                try
+                {
+                    server.Send("warning on");
+                    EMailTests.LampShows(app, false, "NetworkError|Network Error");
+                    EMailTests.LampShows(app, true, "NetworkError|Network Error");
+                    CheckBox stopAll = app.Get<CheckBox>("StopAllMessagesCheckBox");
+                    app.Ui(() => { stopAll.Checked = true; System.Threading.Thread.Sleep(2000); stopAll.Checked = false; });
+                }
+                finally
+                {
+                    SmsProviders.Up();
+                }
+                EMailTests.UseSmtp(app, smtp.Port);
+                server.Send("warning off");
+                app.Until(() => smtp.Received.Count == 4 && sms.Outbox.Count == sent + 3, 20000);
+                Assert.EndsWith("Warning Cleared", smtp.Received[3].TextBody.Split('.')[0]);
+                Assert.EndsWith("Warning Cleared", ((string)sms.Outbox.Last()["text"]).Split('.')[0]);
                 Assert.Empty(app.Unanswered);
             }
         }
