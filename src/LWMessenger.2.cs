@@ -91,8 +91,8 @@ namespace LW_Messenger
 		}
 		/// <summary>
 		/// Users are matched by list-view text, ignoring case. If several rows share a name, each
-		/// row's hash is tried in turn and the first one that verifies wins. The User stored in the
-		/// Tag must hold the salted hash.
+		/// row's hash is tried in turn and the first one that verifies wins. A user stored without
+		/// a hash never matches.
 		/// </summary>
 		bool UserNamePasswordOk(string UserName, string Password, out User MatchedUser)
 		{
@@ -103,7 +103,7 @@ namespace LW_Messenger
 				if (UserName.Equals(UsersListView.Items[Index].Text, StringComparison.InvariantCultureIgnoreCase))
 				{
 					User = (User)UsersListView.Items[Index].Tag;
-					if (VerifyPassword(Password, User.PasswordHash))
+					if (User.PasswordHash != null && VerifyPassword(Password, User.PasswordHash))
 					{
 						MatchedUser = User;
 						return true;
@@ -173,8 +173,8 @@ namespace LW_Messenger
 		}
 		/// <summary>
 		/// With CreateDBsWithUser set, this also creates the system user, a new encryption key and
-		/// the encrypted database for first-time setup. Any failure there returns at once without
-		/// disposing the dialog. Passwords must be 6 to 12 characters.
+		/// the encrypted database for first-time setup. Any failure there disposes the dialog and
+		/// returns at once. Passwords must be 6 to 12 characters.
 		/// </summary>
 		bool AddUser(string UserName, bool CreateDBsWithUser)
 		{
@@ -201,6 +201,7 @@ namespace LW_Messenger
 						// creates the encryption key that the copy is made from.
 						if (!SetupSystemUser())
 						{
+							userDetails.Dispose();
 							return false;
 						}
 						newUser.PasswordHash = GeneratePasswordHash(userDetails.ReturnedNewPassword);
@@ -210,11 +211,13 @@ namespace LW_Messenger
 						if (!WriteUsersDetailsXML())
 						{
 							InitialisationError(TranslateSettingsDB("ErrorCreatingSettingsDatabase"), TranslateSettingsDB("CreatingSettingsDatabaseForTheFirstTime"));
+							userDetails.Dispose();
 							return false;
 						}
 						if (!DBCreateEncrypted())
 						{
 							InitialisationError(TranslateSettingsDB("ErrorCreatingSettingsDatabase"), TranslateSettingsDB("CreatingSettingsDatabaseForTheFirstTime"));
+							userDetails.Dispose();
 							return false;
 						}
 					}
@@ -231,6 +234,7 @@ namespace LW_Messenger
 						if (!WriteUsersDetailsXML())
 						{
 							MessageBoxDBWriteError();
+							userDetails.Dispose();
 							return false;
 						}
 					}
@@ -508,7 +512,10 @@ namespace LW_Messenger
 			}
 			int SelectedItemIndex = RecipientsListView.SelectedIndices[0];
 			ListViewItem listViewItem = RecipientsListView.Items[SelectedItemIndex];
-			Recipient recipient = (Recipient)listViewItem.Tag;
+			// The dialog works on a copy with the same ID. The list row is only replaced after the
+			// write, so a cancelled edit or a duplicate name leaves the stored recipient unchanged.
+			Recipient recipient = ((Recipient)listViewItem.Tag).Copy();
+			recipient.ID = ((Recipient)listViewItem.Tag).ID;
 			RecipientDetails recipientDetails = new RecipientDetails(_languageStrings, recipient, this);
 			while (true)
 			{
@@ -607,7 +614,7 @@ namespace LW_Messenger
 		}
 		void EditEMailServerDetails()
 		{
-			EMailServerDetails eMailServerDetails = new EMailServerDetails(_languageStrings, eMailServer, this);
+			using EMailServerDetails eMailServerDetails = new EMailServerDetails(_languageStrings, eMailServer, this);
 			if (eMailServerDetails.ShowDialog(this) == DialogResult.Cancel)
 			{
 				return;
@@ -679,6 +686,7 @@ namespace LW_Messenger
 					StartUpKey.DeleteValue(EnglishLWMessenger, false);
 				}
 			}
+			StartUpKey.Close();
 			MiscSettingsUpdateStatus();
 		}
 		/// <summary>
@@ -692,6 +700,7 @@ namespace LW_Messenger
 
 			StartUpKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 			StartUpKeyValue = StartUpKey.GetValue(EnglishLWMessenger);
+			StartUpKey.Close();
 			if (miscSettings.AutoStartProgram)
 			{
 				if (StartUpKeyValue == null)

@@ -216,6 +216,7 @@ namespace LW_Messenger
                     return;
                 }
             }
+            SoftwareRegKey.Close();
             SoftwareRegKey = RegKey;
 
             // Open / create "Lightning Works Messenger"
@@ -229,12 +230,14 @@ namespace LW_Messenger
                     return;
                 }
             }
+            SoftwareRegKey.Close();
             SoftwareRegKey = RegKey;
 
             // The Guid is stored through its string form, a 36-character value with hyphens.
             // CheckValid depends on this when it removes the hyphens and expects exactly 32
             // characters.
             SoftwareRegKey.SetValue("Guid", Guid.NewGuid());
+            SoftwareRegKey.Close();
         }
 
         /// <summary>
@@ -245,7 +248,7 @@ namespace LW_Messenger
         private bool CheckValid(out string Val)
         {
             Val = "";
-            RegistryKey SoftwareRegKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\BRATEVEL\Lightning Works Messenger", false);
+            using RegistryKey SoftwareRegKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\BRATEVEL\Lightning Works Messenger", false);
             if (SoftwareRegKey == null)
             {
                 return false;
@@ -273,7 +276,7 @@ namespace LW_Messenger
 
         private bool CheckNotNull()
         {
-            RegistryKey SoftwareRegKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\BRATEVEL\Lightning Works Messenger", false);
+            using RegistryKey SoftwareRegKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\BRATEVEL\Lightning Works Messenger", false);
             if (SoftwareRegKey == null)
             {
                 return false;
@@ -844,12 +847,13 @@ namespace LW_Messenger
 
         public static string CPUID()
         {
-            ManagementClass Cpu = new ManagementClass("win32_processor");
-            foreach (ManagementObject Item in Cpu.GetInstances())
+            using ManagementClass Cpu = new ManagementClass("win32_processor");
+            using ManagementObjectCollection Instances = Cpu.GetInstances();
+            foreach (ManagementObject Item in Instances)
             {
                 // The first processor reporting a non-empty ID is used. If none does, an empty
                 // string is returned.
-                string Id = Item.GetPropertyValue("processorID").ToString();
+                string Id = Convert.ToString(Item.GetPropertyValue("processorID"));
                 if (Id != "")
                 {
                     return Id;

@@ -318,6 +318,7 @@ namespace LW_Messenger
             // status updates to it.
             networkSettingsDialog = new BRATEVEL.BTD.NetworkSettings.NetworkSettingsDialog(_languageStrings, _lWServer, "");
             networkSettingsDialog.ShowDialog();
+            networkSettingsDialog.Dispose();
             networkSettingsDialog = null;
         }
 
@@ -531,6 +532,7 @@ namespace LW_Messenger
                 {
                     Reason += Environment.NewLine + ex.InnerException.Message;
                 }
+                _swDebugLogFile.Write("Failed to write configuration file " + Path.GetFileName(XMLSettingsPlainText.XMLFilePath(_extraFilesPath)) + ". " + Reason.Replace(Environment.NewLine, ". "));
                 return false;
             }
             return true;
@@ -569,18 +571,22 @@ namespace LW_Messenger
                 // Migrate data from SQLite to XML file.
                 if (DBReadPlainText())
                 {
-                    WriteSettingsXML();
+                    xMLMigrationFailed = !WriteSettingsXML();
                 }
                 else
                 {
                     xMLMigrationFailed = true;
                 }
-                // Delete the old plain text settings database
-                try
+                // Delete the old plain text settings database once its settings are in the XML
+                // file; after a failure it is kept for a later start.
+                if (!xMLMigrationFailed)
                 {
-                    File.Delete(settingsPlainTextDBPath);
+                    try
+                    {
+                        File.Delete(settingsPlainTextDBPath);
+                    }
+                    catch (Exception) { }
                 }
-                catch (Exception) { }
                 // Resets the in-memory state that DBReadPlainText filled, so the form is left as
                 // on a fresh start before anything else reads settings.
                 SetDefaultMiscSettings();

@@ -677,9 +677,9 @@ namespace LW_Messenger
 			}
 			finally
 			{
-				// Only the command is disposed here; the connection is not closed in this method,
-				// unlike the create and read paths.
+				// The command is disposed and the connection closed, as in the create and read paths.
 				sQCmd.Dispose();
+				sQConn.Close();
 				GC.Collect();
 			}
 			return true;

@@ -146,15 +146,22 @@ namespace LW_Messenger.Tests
             }
         }
 
-        [Fact]
-        public void AFailedMigrationIsRecorded()
+        [Theory]
+        [InlineData(2, false)]
+        [InlineData(1, true)]
+        public void AFailedMigrationIsRecordedAndKeepsTheOldDatabase(uint fileType, bool xmlUnwritable)
         {
-            // A database of another type is not the old settings database. Without the XML file the start ends at the
-            // corrupt-settings message, before ReadSettingsXML could show the migration warning.
-            OldSettingsDatabase(2);
+            // A database of another type is not the old settings database, and a folder in the XML file's place can't
+            // be written. Without the XML file the start ends at the corrupt-settings message, before ReadSettingsXML
+            // could show the migration warning.
+            OldSettingsDatabase(fileType);
+            if (xmlUnwritable)
+            {
+                Directory.CreateDirectory(XML);
+            }
             using (AppDriver app = new AppDriver().Answer(AppDriver.Box(null, DialogResult.OK)).Start())
             {
-                Assert.False(File.Exists(PlainTextDB));
+                Assert.True(File.Exists(PlainTextDB));
                 Assert.True(app.Get<bool>("xMLMigrationFailed"));
             }
         }

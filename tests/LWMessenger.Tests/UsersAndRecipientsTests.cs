@@ -89,8 +89,15 @@ namespace LW_Messenger.Tests
                 app.Answer(AppDriver.Ok<RecipientDetails>(d => d.RecipientNameTextBox.Text = "Bill"));
                 app.Click("AddRecipientButton");
                 Select(app, "RecipientsListView", "Ann");
-                app.Answer(AppDriver.Ok<RecipientDetails>(d => d.JobDescriptionTextBox.Text = "Site manager"));
+                // A name in use is refused; cancelling the dialog then leaves Ann as she was.
+                app.Answer(AppDriver.Ok<RecipientDetails>(d => d.RecipientNameTextBox.Text = "Bill"))
+                   .Answer(AppDriver.Box("already in use", DialogResult.OK))
+                   .Answer(f => f is RecipientDetails && f.BeginInvoke((Action)(() => AppDriver.Click(f, "Cancel"))) != null);
                 app.Click("EditRecipientButton");
+                string shown = null;
+                app.Answer(AppDriver.Ok<RecipientDetails>(d => { shown = d.RecipientNameTextBox.Text; d.JobDescriptionTextBox.Text = "Site manager"; }));
+                app.Click("EditRecipientButton");
+                Assert.Equal("Ann", shown);
                 Select(app, "RecipientsListView", "Bill");
                 app.Answer(AppDriver.Box("Are you sure?", DialogResult.Yes));
                 app.Click("DeleteRecipientButton");
