@@ -27,7 +27,9 @@ namespace LW_Messenger.Tests
         {
             AppDriver.WindowManager();
             using (BtdStandIn server = new BtdStandIn())
-            using (AppDriver app = Detector.Start())
+            // A heartbeat timeout long enough that a busy machine's slow minimise does not end the link: every login
+            // counted below is then a start-up's.
+            using (AppDriver app = AppDriver.FirstRun("ReconnectIntervalms=300\nHeartbeatTimeoutms=60000\n"))
             {
                 Detector.Connect(app, server);
                 app.Until(() => Detector.Connected(app));
