@@ -213,6 +213,7 @@ namespace LW_Messenger
                 {
                     _swDebugLogFile.Write("Could not create Current user\\" + RegKeyString, 2048);
                     InitialisationError(TranslateSettingsDB("UnableToConfigureDatabaseForThisPC"), TranslateSettingsDB("ReadingSettingsDatabase"));
+                    SoftwareRegKey.Close();
                     return;
                 }
             }
@@ -227,6 +228,7 @@ namespace LW_Messenger
                 if (RegKey == null) {
                     _swDebugLogFile.Write("Could not create Current user\\" + RegKeyString, 2048);
                     InitialisationError(TranslateSettingsDB("UnableToConfigureDatabaseForThisPC"), TranslateSettingsDB("ReadingSettingsDatabase"));
+                    SoftwareRegKey.Close();
                     return;
                 }
             }
