@@ -334,7 +334,7 @@ namespace LW_Messenger
         public byte[] GeneratePasswordHash(string Password)
         {
             RNGCryptoServiceProvider Rng = new RNGCryptoServiceProvider();
-            byte[] Salt = new byte[16];
+            byte[] Salt = new byte[PWSaltLen];
             Rng.GetBytes(Salt);
 
             Rfc2898DeriveBytes Pbkdf2 = new Rfc2898DeriveBytes(Password, Salt, 10000);
@@ -342,8 +342,8 @@ namespace LW_Messenger
             byte[] Hash = Pbkdf2.GetBytes(PWHashLen);
 
             byte[] HashBytes = new byte[36];
-            Array.Copy(Salt, 0, HashBytes, 0, 16);
-            Array.Copy(Hash, 0, HashBytes, 16, PWHashLen);
+            Array.Copy(Salt, 0, HashBytes, 0, PWSaltLen);
+            Array.Copy(Hash, 0, HashBytes, PWSaltLen, PWHashLen);
             return HashBytes;
         }
 

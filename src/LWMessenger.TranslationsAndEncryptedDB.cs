@@ -415,7 +415,7 @@ namespace LW_Messenger
 													"VALUES (" +
 													dBBratevelFileMagicNumber.ToString(CultureInfo.InvariantCulture) + ", " + 
 													((uint)dBFileTypeEncrypted).ToString(CultureInfo.InvariantCulture) + ", " +
-													1.ToString(CultureInfo.InvariantCulture) + ");";
+													dBFileVersionEncrypted.ToString(CultureInfo.InvariantCulture) + ");";
 			sQCmd.ExecuteNonQuery();
 		}
 
@@ -549,8 +549,8 @@ namespace LW_Messenger
 				return false;
 			}
 			// Only version 1 is accepted, matching the version written by DBCreateEncryptedHeader;
-			// raising the written version needs a matching change here.
-			if ( fileversion != 1u )
+			// both use dBFileVersionEncrypted.
+			if ( fileversion != dBFileVersionEncrypted )
 			{
 				_swDebugLogFile.Write( "Settings Encrypted Database unsupported file version during Read encrypted settings file" );
 				return false;

@@ -121,11 +121,11 @@ namespace LW_Messenger
 		bool VerifyPassword(string Password, byte[] PasswordSaltHash)
 		{
 			byte[] PasswordHash = new byte[PWHashLen];
-			byte[] PasswordSalt = new byte[16];
-			Array.Copy(PasswordSaltHash, 0, PasswordSalt, 0, 16);
+			byte[] PasswordSalt = new byte[PWSaltLen];
+			Array.Copy(PasswordSaltHash, 0, PasswordSalt, 0, PWSaltLen);
 			var pbkdf2 = new Rfc2898DeriveBytes(Password, PasswordSalt, 10000);
 			Password = "";
-			Array.Copy(PasswordSaltHash, 16, PasswordHash, 0, PWHashLen);
+			Array.Copy(PasswordSaltHash, PWSaltLen, PasswordHash, 0, PWHashLen);
 			var NewHashedPassword = pbkdf2.GetBytes(PWHashLen);
 			return NewHashedPassword.SequenceEqual(PasswordHash);
 		}
@@ -354,7 +354,7 @@ namespace LW_Messenger
 		{
 			// At most five users are allowed. Delete needs more than one user, so at least one
 			// login always remains.
-			AddUserButton.Enabled = UsersListView.Items.Count < 5;
+			AddUserButton.Enabled = UsersListView.Items.Count < maxUsers;
 			EditUserButton.Enabled = UsersListView.SelectedIndices.Count == 1;
 			DeleteUserButton.Enabled = UsersListView.SelectedIndices.Count == 1 && UsersListView.Items.Count > 1;
 		}
