@@ -448,7 +448,7 @@ namespace LW_Messenger
                     }
                     if (sMSBase == null)
                     {
-                        _swDebugLogFile.Write("Unknown SMS Service Provider: " + miscSettings.SMSServiceProviderName + DuringReadPlainTextMessage, 4096);
+                        _swDebugLogFile.Write("Unknown SMS Service Provider: " + miscSettings.SMSServiceProviderName + DuringReadPlainTextMessage, (ushort)DbgLogFile.Categories.Errors);
                     }
                     else
                     {

@@ -107,7 +107,7 @@ namespace LW_Messenger
                 {
                     _swDebugLogFile.Write("Unable to open activity log file", 1024);
                     activityLogFile.FileOptions = GenericLogFile.OptionFlags.None;
-                    activityLogFile.Write(TranslateMainForm("UnableToOpenActivityLogFile"), 64);
+                    activityLogFile.Write(TranslateMainForm("UnableToOpenActivityLogFile"), (ushort)ActivityLoggingCategories.SeriousError);
                 }
                 break;
 
@@ -522,7 +522,7 @@ namespace LW_Messenger
             {
                 _swDebugLogFile.Write("Unable to open activity log file", 1024);
                 activityLogFile.FileOptions = GenericLogFile.OptionFlags.None;
-                activityLogFile.Write(TranslateMainForm("UnableToOpenActivityLogFile"), 64);
+                activityLogFile.Write(TranslateMainForm("UnableToOpenActivityLogFile"), (ushort)ActivityLoggingCategories.SeriousError);
             }
         }
 

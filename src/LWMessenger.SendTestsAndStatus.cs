@@ -772,13 +772,13 @@ namespace LW_Messenger {
                 {
                     if (CurrentStateOn)
                     {
-                        activityLogFile.Write(onText + GenericTranslate("ActivityLineContinuation"), (UInt16)128);
-                        activityLogFile.Write(TranslateSentMessages("MessagesNotQueuedDueToAGlobalDisable"), (UInt16)128);
+                        activityLogFile.Write(onText + GenericTranslate("ActivityLineContinuation"), (ushort)ActivityLoggingCategories.NotQueued);
+                        activityLogFile.Write(TranslateSentMessages("MessagesNotQueuedDueToAGlobalDisable"), (ushort)ActivityLoggingCategories.NotQueued);
                     }
                     else
                     {
-                        activityLogFile.Write(offText + GenericTranslate("ActivityLineContinuation"), (UInt16)128);
-                        activityLogFile.Write(TranslateSentMessages("MessagesNotQueuedDueToAGlobalDisable"), (UInt16)128);
+                        activityLogFile.Write(offText + GenericTranslate("ActivityLineContinuation"), (ushort)ActivityLoggingCategories.NotQueued);
+                        activityLogFile.Write(TranslateSentMessages("MessagesNotQueuedDueToAGlobalDisable"), (ushort)ActivityLoggingCategories.NotQueued);
                     }
                 }
             }

@@ -403,13 +403,13 @@ namespace LW_Messenger
 			{
 				if (!File.Exists(settingsPlainTextXMLPath))
 				{
-					_swDebugLogFile.Write("Settings database file not found: " + settingsPlainTextXMLPath + "  during Read plain text settings file", 4096);
+					_swDebugLogFile.Write("Settings database file not found: " + settingsPlainTextXMLPath + "  during Read plain text settings file", (ushort)DbgLogFile.Categories.Errors);
 					InitialisationErrorReadingDBCorrupt();
 					return false;
 				}
 				if (!File.Exists(settingsEncryptedDBPath))
 				{
-					_swDebugLogFile.Write("Settings database file not found: " + settingsEncryptedDBPath + "  during Read encrypted settings file", 4096);
+					_swDebugLogFile.Write("Settings database file not found: " + settingsEncryptedDBPath + "  during Read encrypted settings file", (ushort)DbgLogFile.Categories.Errors);
 					InitialisationErrorReadingDBCorrupt();
 					return false;
 				}
