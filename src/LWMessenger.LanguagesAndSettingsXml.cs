@@ -461,8 +461,7 @@ namespace LW_Messenger
                     systemUser = users[0];
                     for (int i = 1; i < users.Count; i++)
                     {
-                        ListViewItem itm = new ListViewItem(new string[] { users[i].UserName });
-                        UsersListView.Items.Add(itm).Tag = users[i];
+                        UsersListView.Items.Add(new ListViewItem(new string[] { users[i].UserName })).Tag = users[i];
                     }
                 }
             }

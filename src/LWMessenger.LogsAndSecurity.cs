@@ -472,8 +472,7 @@ namespace LW_Messenger
             // before the file is opened.
             _swDebugLogFile.IniReadSettings(iniFile, "Software Debug Log File");
             _swDebugLogFile.SetOutputTextBox(SoftwareDebugTextBox);
-            DateTime Now = DateTime.UtcNow;
-            _swDebugLogFile.Open(swDebugLogFolderPath, "LWM Software Debug", Now);
+            _swDebugLogFile.Open(swDebugLogFolderPath, "LWM Software Debug", DateTime.UtcNow);
             // This stamp is written at the start of each file, both here and when the file rolls
             // over in LogFileChecks.
             SwLogNewFileTime();

@@ -126,8 +126,7 @@ namespace LW_Messenger
 			var pbkdf2 = new Rfc2898DeriveBytes(Password, PasswordSalt, 10000);
 			Password = "";
 			Array.Copy(PasswordSaltHash, PWSaltLen, PasswordHash, 0, PWHashLen);
-			var NewHashedPassword = pbkdf2.GetBytes(PWHashLen);
-			return NewHashedPassword.SequenceEqual(PasswordHash);
+			return pbkdf2.GetBytes(PWHashLen).SequenceEqual(PasswordHash);
 		}
 		void SetAdminMode(bool AdminMode)
 		{
@@ -368,9 +367,7 @@ namespace LW_Messenger
 		}
 		void DBSetPaths()
 		{
-			string dd;
-			dd = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
-			_extraFilesPath = Path.Combine(dd, Application.CompanyName, Application.ProductName);
+			_extraFilesPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), Application.CompanyName, Application.ProductName);
 			settingsPlainTextDBPath = Path.Combine(_extraFilesPath, "SettingsPlainText.db");
 			settingsPlainTextXMLPath = XMLSettingsPlainText.XMLFilePath(_extraFilesPath);
 			settingsEncryptedDBPath = Path.Combine(_extraFilesPath, "SettingsEncrypted.db");
@@ -380,8 +377,6 @@ namespace LW_Messenger
 		}
 		bool ReadSettingsDatabase()
 		{
-			bool Result;
-
 			// When neither settings file exists, this is treated as a first run and an Admin user
 			// and databases are created. If only one of the two files exists, the settings are
 			// reported as corrupt.
@@ -413,9 +408,7 @@ namespace LW_Messenger
 					InitialisationErrorReadingDBCorrupt();
 					return false;
 				}
-				Result = ReadSettingsXML();
-
-				if (!Result)
+				if (!ReadSettingsXML())
 				{
 					return false;
 				}
