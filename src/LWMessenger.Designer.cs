@@ -542,8 +542,8 @@ namespace LW_Messenger
             this.MainTabControl.SelectedIndex = 0;
             this.MainTabControl.Size = new System.Drawing.Size(840, 304);
             this.MainTabControl.TabIndex = 6;
-            this.MainTabControl.SelectedIndexChanged += new System.EventHandler(this.SettingsTabControl_SelectedIndexChanged);
-            this.MainTabControl.Leave += new System.EventHandler(this.SettingsTabControl_Leave);
+            this.MainTabControl.SelectedIndexChanged += new System.EventHandler(this.MainTabControl_SelectedIndexChanged);
+            this.MainTabControl.Leave += new System.EventHandler(this.MainTabControl_Leave);
             // 
             // ActivityLogTabPage
             // 

@@ -43,19 +43,19 @@ namespace LW_Messenger
 
         private void CreateLanguageDatabaseButton_Click(object sender, EventArgs e)
         {
-            Cursor currentum = Cursor.Current;
+            Cursor previousCursor = Cursor.Current;
             Cursor.Current = Cursors.WaitCursor;
             // DoEvents lets the wait cursor show before CreateNew blocks the UI thread.
             Application.DoEvents();
             if (!_languageStrings.CreateNew())
             {
                 // The cursor is restored on both paths before any message box is shown.
-                Cursor.Current = currentum;
+                Cursor.Current = previousCursor;
                 MessageBox.Show("Language Database write Error");
             }
             else
             {
-                Cursor.Current = currentum;
+                Cursor.Current = previousCursor;
                 // The new database starts from English defaults. If the names or the fallback
                 // cannot be read, those defaults stay in use.
                 miscSettings.LanguageName = "English";
@@ -295,15 +295,15 @@ namespace LW_Messenger
         }
         public void AlignMeInside(Form Child)
         {
-            Screen mysScreen = Screen.FromControl(this);
+            Screen screen = Screen.FromControl(this);
             // While the form is hidden, the child is centred in the screen's working area.
             // Otherwise it is centred vertically on the form with its right edge on the form's
             // right edge. With Top 100, Height 600 and a child Height of 200, the child's Top is
             // 100 + 300 - 100 = 300.
             if (!Visible)
             {
-                Child.Top = mysScreen.WorkingArea.Top + mysScreen.WorkingArea.Height / 2 - Child.Height / 2;
-                Child.Left = mysScreen.WorkingArea.Left + mysScreen.WorkingArea.Width / 2 - Child.Width / 2;
+                Child.Top = screen.WorkingArea.Top + screen.WorkingArea.Height / 2 - Child.Height / 2;
+                Child.Left = screen.WorkingArea.Left + screen.WorkingArea.Width / 2 - Child.Width / 2;
             }
             else
             {

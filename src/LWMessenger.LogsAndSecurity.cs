@@ -93,8 +93,8 @@ namespace LW_Messenger
         {
             switch (logFileRoundRobin) {
             case 0:
-                _swDebugLogFile.NewFileCheck(out bool SMSFileChanged);
-                if (SMSFileChanged)
+                _swDebugLogFile.NewFileCheck(out bool SwDebugFileChanged);
+                if (SwDebugFileChanged)
                 {
                     SwLogNewFileTime();
                 }

@@ -276,16 +276,16 @@ namespace LW_Messenger
 
                 while (reader.Read() == true)
                 {
-                    User myUsers = new User();
-                    if (myUsers.DBReadPlainTextUsers(reader) == false)
+                    User user = new User();
+                    if (user.DBReadPlainTextUsers(reader) == false)
                     {
                         return false;
                     }
 
                     ListViewItem newItem = UsersListView.Items.Add(new ListViewItem(
-                                                    new[] { myUsers.UserName }));
+                                                    new[] { user.UserName }));
 
-                    newItem.Tag = myUsers;
+                    newItem.Tag = user;
                 }
             }
             finally

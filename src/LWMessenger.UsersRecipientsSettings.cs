@@ -718,7 +718,7 @@ namespace LW_Messenger
 		{
 			SaveSettingsButton.Enabled = MiscSettingsChanged();
 		}
-		void SettingsTabControl_Leave(object sender, EventArgs e)
+		void MainTabControl_Leave(object sender, EventArgs e)
 		{
 		}
 		/// <summary>
@@ -738,7 +738,7 @@ namespace LW_Messenger
 				SetMiscSettingsControlsMiscTab();
 			}
 		}
-		void SettingsTabControl_SelectedIndexChanged(object sender, EventArgs e)
+		void MainTabControl_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			MainTabControl.SelectedTab.Focus();
 			MainTabControl.SelectedTab.CausesValidation = true;

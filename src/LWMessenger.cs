@@ -832,7 +832,7 @@ namespace LW_Messenger
         // Export Recipient List To CSV File                                            
         private void ExportRecipientList(string FilePath, bool SavePhoneNumbers)
         {
-            bool formingDataSource = false;
+            bool fileOpened = false;
 
             // Index of the Mobile Phone Number column or -1 if removed at change language
             int MobilePhoneColumnIndex = -1;
@@ -848,7 +848,7 @@ namespace LW_Messenger
                     // This flag is set only once the file has opened. The catch block uses it to
                     // tell an open failure ("ErrorOpeningFile") from a failure part-way through
                     // writing rows ("ErrorWritingToFile").
-                    formingDataSource = true;
+                    fileOpened = true;
                     // Column Headings. Put a comma after each heading except the last one.
 
                     for (int i = 0; i < this.RecipientsListView.Columns.Count - 1; i++)
@@ -905,7 +905,7 @@ namespace LW_Messenger
             }
             catch (Exception EE)
             {
-                if (!formingDataSource)
+                if (!fileOpened)
                 {
                     MessageBox.Show(TranslateSettingsTab("ErrorOpeningFile") + Environment.NewLine + FilePath +
                         Environment.NewLine + EE.Message, TranslateSettingsTab("ExportRecipientList"), MessageBoxButtons.OK, MessageBoxIcon.Error);
