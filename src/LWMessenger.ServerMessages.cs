@@ -402,7 +402,7 @@ namespace LW_Messenger
 		{
 			// Rejection turns off connecting for the rest of this session.
 			_lWServer.AllowConnect = false; //Don't allow connection to the server on restarting this program this session
-			// programChange is raised around the checkbox change, presumably so its change handler
+			// programChange is raised around the checkbox change, so its change handler
 			// can tell a program update from a user click.
 			programChange = true;
 			AllowConnectCheckBox.Checked = false;
