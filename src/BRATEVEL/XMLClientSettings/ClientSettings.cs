@@ -20,12 +20,12 @@ namespace BRATEVEL.XMLClientSettings
         /// silently.
         /// </summary>
         public ClientNetworkSettings(int broadcastPort, int connectionPort, bool specifyServerAddress,
-            string speicifiedServerAddress, string networkUserName, string networkPasswordHash)
+            string specifiedServerAddress, string networkUserName, string networkPasswordHash)
         {
             _broadcastPort = broadcastPort;
             _connectionPort = connectionPort;
             _specifyServerAddress = specifyServerAddress;
-            _specifiedServerAddress = speicifiedServerAddress;
+            _specifiedServerAddress = specifiedServerAddress;
             _networkUserName = networkUserName;
             _networkPasswordHash = networkPasswordHash;
         }
