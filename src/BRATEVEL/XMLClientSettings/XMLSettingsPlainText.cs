@@ -337,11 +337,11 @@ namespace BRATEVEL.XMLClientSettings
                 };
 
                 //clear any spaces and get rid of empty strings
-                string savedNodeName = currentXmlNode["SpecifiedServerAddress"].InnerText.Trim();
-                if (savedNodeName != "")
+                string savedAddress = currentXmlNode["SpecifiedServerAddress"].InnerText.Trim();
+                if (savedAddress != "")
                 {
                     //check it is a veridiable ip address
-                    if(!IPAddress.TryParse(savedNodeName, out IPAddress specifiedAddress))
+                    if(!IPAddress.TryParse(savedAddress, out IPAddress specifiedAddress))
                     {
                         //bad ip address - so skip entry
                         continue;
