@@ -596,9 +596,9 @@ namespace BRATEVEL.XMLClientSettings
             }
         }
 
-        private string LocalHashEncrypt(string adminHash)
+        private string LocalHashEncrypt(string hash)
         {
-            byte[] tempHashBytes = Convert.FromBase64String(adminHash);
+            byte[] tempHashBytes = Convert.FromBase64String(hash);
 
             if (_keyBytes != null && _keyBytes.Length > 0)
             {
