@@ -18,13 +18,13 @@ namespace BRATEVEL.BTD.Common
         }
 
         /// <summary>
-        /// The form is sized to the box plus a margin of left on every side, and the box fills it.
+        /// The form is sized to the box plus the margin on every side, and the box fills it.
         /// </summary>
-        public void SetTextBox(TextBox textBox, int left)
+        public void SetTextBox(TextBox textBox, int margin)
         {
             this.textBox = textBox;
-            ClientSize = new Size(textBox.Width + 2 * left, textBox.Height + 2 * left);
-            Padding = new Padding(left);
+            ClientSize = new Size(textBox.Width + 2 * margin, textBox.Height + 2 * margin);
+            Padding = new Padding(margin);
             textBox.Dock = DockStyle.Fill;
             Controls.Add(textBox);
         }
