@@ -138,7 +138,7 @@ namespace LW_Messenger
                 }
                 catch (Exception ex)
                 {
-                    swDebugLogFile.Write("Unhandled Exception in EMail Sender Handler", ex, 8192);
+                    swDebugLogFile.Write("Unhandled Exception in EMail Sender Handler", ex, (ushort)GenericLogFile.LogMessageTag.EXCEPTION);
                 }
             });
         }

@@ -108,7 +108,7 @@ namespace LW_Messenger
                 }
                 catch (Exception e)
                 {
-                    swDebugLogFile.Write("Unhandled Exception in SMS Sender Handler", e, 8192);
+                    swDebugLogFile.Write("Unhandled Exception in SMS Sender Handler", e, (ushort)GenericLogFile.LogMessageTag.EXCEPTION);
                 }
             });
         }
@@ -204,14 +204,14 @@ namespace LW_Messenger
             // stop retrying if the queue was cleared since the message was taken, or sending is stopped
             if (lastSourceDest.QueueClearedSinceTake || mainForm.StopAllMessages || mainForm.StopAllSMSMessages)
             {
-                activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + Translate("SMSQueueWasClearedStoppingRetries") + GenericTranslate("ActivityLineContinuation"), (ushort)128);
-                activityLogFile.Write(lastOnOffViaText, (ushort)128);
+                activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + Translate("SMSQueueWasClearedStoppingRetries") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Highlight);
+                activityLogFile.Write(lastOnOffViaText, ActivityLogFile.Highlight);
                 SetIdleState();
             }
             else if (lastRecipient.TimeControl && mainForm.TimeControlPeriodActive())
             {
-                activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("NotSentDueToTimeControl") + GenericTranslate("ActivityLineContinuation"), (ushort)128);
-                activityLogFile.Write(lastOnOffViaText, (ushort)128);
+                activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("NotSentDueToTimeControl") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Highlight);
+                activityLogFile.Write(lastOnOffViaText, ActivityLogFile.Highlight);
                 SetIdleState();
             }
             // Else wait if retry interval hasn't elapsed
@@ -221,16 +221,16 @@ namespace LW_Messenger
                 {
                     if (messageSendTries == 0)
                     {
-                        activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("MessagesSent") + GenericTranslate("ActivityLineContinuation"), (ushort)32);
-                        activityLogFile.Write(lastOnOffViaText, (ushort)32);
+                        activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("MessagesSent") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.DeviceIO);
+                        activityLogFile.Write(lastOnOffViaText, ActivityLogFile.DeviceIO);
                     }
                     messageSendTries++;
                     if (SendSMSDetails(lastOnOffText, lastRecipient))
                     {
                         if (messageSendTries > 1)
                         {
-                            activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("RetrySuccess") + GenericTranslate("ActivityLineContinuation"), (ushort)2048);
-                            activityLogFile.Write(lastOnOffViaText, (ushort)2048);
+                            activityLogFile.Write(lastRecipient.RecipientName + GenericTranslate("ActivityLineSeparator") + GenericTranslate("RetrySuccess") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Success);
+                            activityLogFile.Write(lastOnOffViaText, ActivityLogFile.Success);
                         }
                         // Success or a permanent error returns the sender to Idle. A network error
                         // keeps the state as SendingSMS so the same recipient is tried again.
@@ -241,15 +241,15 @@ namespace LW_Messenger
                     {
                         if (messageSendTries == 1)
                         {
-                            activityLogFile.Write(Translate("SMSNetworkErrorRetrying"), 256);
+                            activityLogFile.Write(Translate("SMSNetworkErrorRetrying"), ActivityLogFile.NetError);
                         }
                         LastSendStatus = SendStatus.NetworkError;
                     }
                 }
                 catch (Exception e)
                 {
-                    swDebugLogFile.Write("Failed to send SMS", e, 256);
-                    activityLogFile.Write(Translate("SMSPermanentErrorUnableToRetry"), 512);
+                    swDebugLogFile.Write("Failed to send SMS", e, GenericLogFile.ErrorType.Error);
+                    activityLogFile.Write(Translate("SMSPermanentErrorUnableToRetry"), ActivityLogFile.OtherError);
                     SetIdleState();
                     LastSendStatus = SendStatus.PermanentError;
                 }
@@ -310,7 +310,7 @@ namespace LW_Messenger
                 // that already ran once is retrying.
                 if (checkSendTries > 0)
                 {
-                    activityLogFile.Write(Translate("SendingSMSsDisabledNetworkCheckToSMSServer"), 128);
+                    activityLogFile.Write(Translate("SendingSMSsDisabledNetworkCheckToSMSServer"), ActivityLogFile.Highlight);
                 }
             }
             else
@@ -319,14 +319,14 @@ namespace LW_Messenger
                 {
                     if (checkSendTries == 0)
                     {
-                        activityLogFile.Write(Translate("SentNetworkCheckToSMSServer"), (ushort)1024);
+                        activityLogFile.Write(Translate("SentNetworkCheckToSMSServer"), ActivityLogFile.Connect);
                     }
                     checkSendTries++;
                     if (sMSProvider.NetworkCheck())
                     {
                         if (checkSendTries > 1)
                         {
-                            activityLogFile.Write(Translate("RetrySuccessNetworkCheckToSMSServer"), (ushort)2048);
+                            activityLogFile.Write(Translate("RetrySuccessNetworkCheckToSMSServer"), ActivityLogFile.Success);
                         }
                         LastSendStatus = SendStatus.Success;
                     }
@@ -334,14 +334,14 @@ namespace LW_Messenger
                     {
                         if (checkSendTries == 1)
                         {
-                            activityLogFile.Write(Translate("SMSNetworkErrorRetrying"), 256);
+                            activityLogFile.Write(Translate("SMSNetworkErrorRetrying"), ActivityLogFile.NetError);
                         }
                         LastSendStatus = SendStatus.NetworkError;
                     }
                 }
                 catch (Exception)
                 {
-                    activityLogFile.Write(Translate("SMSPermanentErrorUnableToRetry"), 512);
+                    activityLogFile.Write(Translate("SMSPermanentErrorUnableToRetry"), ActivityLogFile.OtherError);
                     LastSendStatus = SendStatus.PermanentError;
                 }
             }
