@@ -139,7 +139,7 @@ namespace LW_Messenger
                 DialogResult = DialogResult.None;
                 return;
             }
-            else if (_smtpPortNumber <= 0 || _smtpPortNumber > 65535)
+            else if (_smtpPortNumber <= 0 || _smtpPortNumber > System.Net.IPEndPoint.MaxPort)
             {
                 MessageBox.Show(Translate("PortNumberMustBeBetween0And65535"),
                     GenericTranslate("AcceptEditDetails"), MessageBoxButtons.OK, MessageBoxIcon.Warning);

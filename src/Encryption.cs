@@ -118,7 +118,7 @@ namespace LW_Messenger
             if (aes.Padding == PaddingMode.None)
             {
                 byte LastPaddingByte = buffer[buffer.Length - 1];
-                if (LastPaddingByte < 1 || LastPaddingByte > 16)
+                if (LastPaddingByte < 1 || LastPaddingByte > EncryptionBlockLen)
                 {
                     throw new CryptographicException("Padding is invalid and cannot be removed.");
                 }

@@ -115,17 +115,17 @@ namespace LW_Messenger
 				{
 					if(IOEx.InnerException is System.Net.Sockets.SocketException SockEx)
 					{
-						if (SockEx.ErrorCode == 11001)
+						if (SockEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostNotFound)
 						{
 							swDebugLogFile.Write("IntelliSMS SocketException host not found - assuming network break", BRATEVEL.BTD.Common.GenericLogFile.DebugFlagMask.all_errors);
 							return false;
 						}
-						if (SockEx.ErrorCode == 10065)
+						if (SockEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostUnreachable)
 						{
 							swDebugLogFile.Write("IntelliSMS SocketException host unreachable - assuming network break", BRATEVEL.BTD.Common.GenericLogFile.DebugFlagMask.all_errors);
 							return false;
 						}
-						if (SockEx.ErrorCode == 10053)
+						if (SockEx.ErrorCode == (int)System.Net.Sockets.SocketError.ConnectionAborted)
 						{
 							swDebugLogFile.Write("IntelliSMS SocketException Connection Aborted - assuming network break", BRATEVEL.BTD.Common.GenericLogFile.DebugFlagMask.all_errors);
 							return false;

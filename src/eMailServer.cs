@@ -171,13 +171,13 @@ namespace LW_Messenger
                     // Only the four codes below become a false result; any other socket error
                     // propagates.
                     swDebugLogFile.Write("EMail Sockets Exception: " + socEx.ErrorCode.ToString(CultureInfo.InvariantCulture), socEx, SeverityLevelMessage);
-                    if (socEx.ErrorCode == 11001) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostNotFound) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 10065) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostUnreachable) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 11004) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.NoData) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 10053) // XMT Host Failure
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.ConnectionAborted) // XMT Host Failure
                         return (false);
                     throw;
                 }
@@ -246,13 +246,13 @@ namespace LW_Messenger
                 catch (System.Net.Sockets.SocketException socEx)
                 {
                     swDebugLogFile.Write("EMail Sockets Exception: " + socEx.ErrorCode.ToString(CultureInfo.InvariantCulture), socEx, SeverityLevelMessage);
-                    if (socEx.ErrorCode == 11001) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostNotFound) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 10065) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.HostUnreachable) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 11004) // failed to contact EMail Server
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.NoData) // failed to contact EMail Server
                         return (false);
-                    if (socEx.ErrorCode == 10053) // XMT Host Failure
+                    if (socEx.ErrorCode == (int)System.Net.Sockets.SocketError.ConnectionAborted) // XMT Host Failure
                         return (false);
                     throw;
                 }
@@ -415,7 +415,7 @@ namespace LW_Messenger
                         return (false);
                     }
                     // Valid TCP ports are 1 to 65535.
-                    if ((SMTPServerPortNumber <= 0) || (SMTPServerPortNumber > 65535))
+                    if ((SMTPServerPortNumber <= 0) || (SMTPServerPortNumber > System.Net.IPEndPoint.MaxPort))
                     {
                         swDebugLogFile.Write("SMTP Server port number out of range during Read encrypted settings file", SeverityLevelError);
                         return (false);
