@@ -100,7 +100,7 @@ namespace LW_Messenger
             eMailServer = EMailServer;
             // The sender runs on a pool thread and polls in a loop until the state becomes
             // Exiting; any exception ends the loop for good and is only written to the debug log.
-            Task service = Task.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {

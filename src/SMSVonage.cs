@@ -60,7 +60,7 @@ namespace LW_Messenger
             {
                 // A new client is built on each call, so key or secret edits made in the dialog
                 // apply to the next send.
-                var client = new VonageClient(Vonage.Request.Credentials.FromApiKeyAndSecret(ApiKey = ApiKey, ApiSecret = ApiSecret));
+                var client = new VonageClient(Vonage.Request.Credentials.FromApiKeyAndSecret(ApiKey, ApiSecret));
                 // Unicode type keeps characters outside the GSM set intact. The reply is stored
                 // before any check, so LastMessageStatus also reports a rejected send.
                 results = client.SmsClient.SendAnSms(new SendSmsRequest
@@ -198,7 +198,7 @@ namespace LW_Messenger
 
             try
             {
-                var client = new VonageClient(Vonage.Request.Credentials.FromApiKeyAndSecret(ApiKey = ApiKey, ApiSecret = ApiSecret));
+                var client = new VonageClient(Vonage.Request.Credentials.FromApiKeyAndSecret(ApiKey, ApiSecret));
                 Balance balance = client.AccountClient.GetAccountBalance();
                 // The currency is a fixed suffix and the value is not converted. ToString uses the
                 // current culture, so 12.5 shows as "12.5 EUR" or "12,5 EUR".
@@ -314,7 +314,7 @@ namespace LW_Messenger
                 }
 
                 sQCmd.CommandText = "SELECT COUNT(*) FROM [" + DBTableName + "];"; //get number of rows in table
-                Int64 n = (int)(Int64)sQCmd.ExecuteScalar();
+                Int64 n = (Int64)sQCmd.ExecuteScalar();
 
                 // The UPDATE has no WHERE clause, so it overwrites every row present.
                 if (n != 0)

@@ -65,7 +65,7 @@ namespace LW_Messenger
         /// </summary>
         public EMailServer Copy()
         {
-            EMailServer eMailServerCopy = new EMailServer(_languageStrings, swDebugLogFile)
+            return new EMailServer(_languageStrings, swDebugLogFile)
             {
                 FromMailboxName = FromMailboxName,
                 FromMailboxAddress = FromMailboxAddress,
@@ -76,7 +76,6 @@ namespace LW_Messenger
                 SMTPServerUserName = SMTPServerUserName,
                 SMTPServerPassword = SMTPServerPassword
             };
-            return eMailServerCopy;
         }
         /// <summary>
         /// Copies settings only. The target keeps its own language strings and log file.
@@ -205,9 +204,6 @@ namespace LW_Messenger
                 swDebugLogFile.Write("EMail server details have not been fully setup", SeverityLevelMessage);
                 throw new ArgumentException(Translate("EMailServerDetailsHaveNotBeenFullySetup"));
             }
-
-            MimeMessage mimeMessage = new MimeMessage();
-
 
             using (var mailKitSmtpClient = new MailKit.Net.Smtp.SmtpClient()) // https://github.com/jstedfast/MailKit
             {
