@@ -223,13 +223,13 @@ namespace LW_Messenger
         /// <summary>
         /// Selects the whole text on entry, so typing replaces the current value.
         /// </summary>
-        private void AccountSIDTextBox_Enter(object sender, EventArgs e)
+        private void FromMailboxNameTextBox_Enter(object sender, EventArgs e)
         {
             FromMailboxNameTextBox.SelectionStart = 0;
             FromMailboxNameTextBox.SelectionLength = FromMailboxNameTextBox.Text.Length;
         }
 
-        private void AuthTokenTextBox_Enter(object sender, EventArgs e)
+        private void FromMailboxAddressTextBox_Enter(object sender, EventArgs e)
         {
             FromMailboxAddressTextBox.SelectionStart = 0;
             FromMailboxAddressTextBox.SelectionLength = FromMailboxAddressTextBox.Text.Length;
@@ -361,7 +361,7 @@ namespace LW_Messenger
             this.FromMailboxNameTextBox.Name = "FromMailboxNameTextBox";
             this.FromMailboxNameTextBox.Size = new System.Drawing.Size(310, 20);
             this.FromMailboxNameTextBox.TabIndex = 1;
-            this.FromMailboxNameTextBox.Enter += new System.EventHandler(this.AccountSIDTextBox_Enter);
+            this.FromMailboxNameTextBox.Enter += new System.EventHandler(this.FromMailboxNameTextBox_Enter);
             // 
             // FromMailboxAddressTextBox
             // 
@@ -369,7 +369,7 @@ namespace LW_Messenger
             this.FromMailboxAddressTextBox.Name = "FromMailboxAddressTextBox";
             this.FromMailboxAddressTextBox.Size = new System.Drawing.Size(310, 20);
             this.FromMailboxAddressTextBox.TabIndex = 3;
-            this.FromMailboxAddressTextBox.Enter += new System.EventHandler(this.AuthTokenTextBox_Enter);
+            this.FromMailboxAddressTextBox.Enter += new System.EventHandler(this.FromMailboxAddressTextBox_Enter);
             // 
             // FromMailboxAddressLabel
             // 

@@ -150,9 +150,9 @@ namespace LW_Messenger
         {
             // The decoded bytes are the IV followed by the cipher text, as produced by
             // EncryptString. Input that is not valid Base64 throws a FormatException.
-            byte[] encryptedBytesAndSalt = Convert.FromBase64String(base64EncryptedBytes);
+            byte[] encryptedBytesAndIV = Convert.FromBase64String(base64EncryptedBytes);
 
-            byte[] decryptedBytes = DecryptBytes(encryptedBytesAndSalt);
+            byte[] decryptedBytes = DecryptBytes(encryptedBytesAndIV);
 
             return Encoding.UTF8.GetString(decryptedBytes);
         }

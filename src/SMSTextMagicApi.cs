@@ -39,12 +39,12 @@ namespace LW_Messenger
                 throw new ArgumentException("SMS Provider details have not been fully setup");
             }
 
-            string SenderMobileNumber = recipient.MobilePhoneNumberStripped;
+            string MobileNumber = recipient.MobilePhoneNumberStripped;
             // A leading '+' is removed before sending, e.g. "+15550100" becomes "15550100". The
             // length test keeps an empty number from indexing past the end.
-            if (SenderMobileNumber.Length>0 && SenderMobileNumber[0]=='+')
+            if (MobileNumber.Length>0 && MobileNumber[0]=='+')
             {
-                SenderMobileNumber = SenderMobileNumber.Substring(1);
+                MobileNumber = MobileNumber.Substring(1);
             }
 
             // A new client is built on every call, so edited credentials take effect on the next
@@ -53,7 +53,7 @@ namespace LW_Messenger
             SendingOptions options = new SendingOptions()
             {
                 From = SenderID,
-                Phones = new string[] { SenderMobileNumber },
+                Phones = new string[] { MobileNumber },
                 Text = MessageText
             };
 

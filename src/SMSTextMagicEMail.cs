@@ -231,9 +231,9 @@ namespace LW_Messenger
         /// </summary>
         public override void EditDetails(LanguageStrings languageStrings, LWMessenger mainForm)
         {
-            using SMSTextMagicEMailDetails TextMagicEMailConfig = new SMSTextMagicEMailDetails(languageStrings, this, mainForm);
+            using SMSTextMagicEMailDetails TextMagicEMailEditForm = new SMSTextMagicEMailDetails(languageStrings, this, mainForm);
 
-            if (TextMagicEMailConfig.ShowDialog(mainForm) == System.Windows.Forms.DialogResult.Cancel)
+            if (TextMagicEMailEditForm.ShowDialog(mainForm) == System.Windows.Forms.DialogResult.Cancel)
             {
                 return;
             }
