@@ -97,11 +97,11 @@ namespace LW_Messenger {
 
         public bool DBWriteEncrypted(bool Update) {
             Encryption E = new Encryption(LWMessenger.encryptionKey, true);
-            SQLiteConnection SQcitecn = LWMessenger.SetupEncryptedDatabase();
-            SQLiteCommand SQCmd = SQcitecn.CreateCommand();
+            SQLiteConnection SQConnection = LWMessenger.SetupEncryptedDatabase();
+            SQLiteCommand SQCmd = SQConnection.CreateCommand();
 
             try {
-                SQcitecn.Open();
+                SQConnection.Open();
 
                 // With Update set, the row is matched by ID. An ID of 0 or one for a removed row
                 // changes nothing, and the method still returns true.
@@ -134,10 +134,10 @@ namespace LW_Messenger {
                     // Only an insert takes the ID from the row SQLite just created. An update
                     // keeps the ID it already had. The cast to int truncates if the row id ever
                     // goes past Int32 range.
-                    ID = (int)SQcitecn.LastInsertRowId;
+                    ID = (int)SQConnection.LastInsertRowId;
                 }
 
-                SQcitecn.Close();
+                SQConnection.Close();
             }
             catch (SQLiteException ex) {
                 swDebugLogFile.Write("SQlite Exception " + ex.ErrorCode.ToString(), ex, LogAllLevels);
@@ -151,7 +151,7 @@ namespace LW_Messenger {
                 SQCmd.Dispose();
                 // This runs on every path. It covers the early returns from the catch blocks,
                 // where the Close inside the try was skipped.
-                SQcitecn.Close();
+                SQConnection.Close();
                 GC.Collect();
             }
 
@@ -165,11 +165,11 @@ namespace LW_Messenger {
                 swDebugLogFile.Write("Encrypted Settings database file not found: " + settingsEncryptedDBPath + " during Delete recipient from encrypted settings file", LogAllLevels);
                 return false;
             }
-            SQLiteConnection SQcitecn2 = LWMessenger.SetupEncryptedDatabase();
-            SQLiteCommand SQCmd2 = SQcitecn2.CreateCommand();
+            SQLiteConnection SQConnection2 = LWMessenger.SetupEncryptedDatabase();
+            SQLiteCommand SQCmd2 = SQConnection2.CreateCommand();
 
             try {
-                SQcitecn2.Open();
+                SQConnection2.Open();
                 // The row is deleted by ID only. A row that no longer exists affects nothing and
                 // the method still returns true.
                 SQCmd2.CommandText = "DELETE FROM [Recipients] WHERE ID = @ID;";
@@ -186,7 +186,7 @@ namespace LW_Messenger {
             }
             finally {
                 SQCmd2.Dispose();
-                SQcitecn2.Close();
+                SQConnection2.Close();
                 GC.Collect();
             }
 

@@ -83,17 +83,16 @@ namespace LW_Messenger
             if (CurrentStateOn != LastSentActive)
             {
                 //Need to change notifications
-                int nnn;
                 int nOn = 0;
                 int nOnCount = 0;
                 int nOff = 0;
                 int nOffCount = 0;
 
                 //Clear queue of previous alarms
-                nnn = ClearOffQueue();
-                if (nnn > 0)
+                nOff = ClearOffQueue();
+                if (nOff > 0)
                 {
-                    activityLogFile.Write(nnn.ToString() + Translate("MessagesRemovedFromQueue") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Highlight);
+                    activityLogFile.Write(nOff.ToString() + Translate("MessagesRemovedFromQueue") + GenericTranslate("ActivityLineContinuation"), ActivityLogFile.Highlight);
                     activityLogFile.Write(OffViaText, ActivityLogFile.Highlight);
                 }
                 if (CurrentStateOn)
