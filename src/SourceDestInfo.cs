@@ -115,7 +115,7 @@ namespace LW_Messenger
                     {
                         Recipient r = (Recipient)RecipientsList.Items[i].Tag;
 
-                        //EMail Timecontrol
+                        //Timecontrol
                         if ((r.TimeControl) && (TimeControlPeriodActive))
                         {
                             //Do Nothing - leave unqueued
