@@ -61,6 +61,15 @@ namespace LW_Messenger.Tests
                                        "[Server]\nDiscoveryAddress=127.0.0.1\n" + ini);
         }
 
+        /// <summary>The program's SMS and e-mail sender loops end only with its process, so in the test host each start-up
+        /// keeps two pool threads for the rest of the run. The pool hands out new threads at once, not at its slow
+        /// starvation pace, so late tests still get their stand-in's output and their timers in time.</summary>
+        static AppDriver()
+        {
+            ThreadPool.SetMaxThreads(1000, 1000);
+            ThreadPool.SetMinThreads(500, 500);
+        }
+
         static System.Diagnostics.Process _windowManager;
 
         /// <summary>Minimising is the window manager's work, which Xvfb lacks: openbox plays the desktop's, started once
