@@ -62,8 +62,8 @@ namespace LW_Messenger.Tests
         }
 
         /// <summary>The program's SMS and e-mail sender loops end only with its process, so in the test host each start-up
-        /// keeps two pool threads for the rest of the run. The pool hands out new threads at once, not at its slow
-        /// starvation pace, so late tests still get their stand-in's output and their timers in time.</summary>
+        /// keeps two pool threads for the rest of the run. A raised minimum lets the pool add threads many times faster than
+        /// its starvation pace of one each half second, so late tests still get their stand-in's output and their timers in time.</summary>
         static AppDriver()
         {
             ThreadPool.SetMaxThreads(1000, 1000);
